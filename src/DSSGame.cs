@@ -1,4 +1,3 @@
-using Assets.Scripts;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
@@ -212,7 +211,7 @@ public class DSSGame : THINCGame
 		} else if (Input.GetButtonDown ("Fire1")) {
 			inputType = THINCGame.InputType.MOUSE;
 		} else if (Input.anyKeyDown) {
-			inputType = THINCGame.InputType.KEYBOARD;
+			inputType = THINCGame.InputType.KEY;
 		} else {
 			inputType = THINCGame.InputType.NONE;
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 public enum DiscNodeTypes {
 	SYMBOL,

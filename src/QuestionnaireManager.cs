@@ -3,8 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using DeEploy;
-using ExtendedRandom;
 
 /// <summary>
 /// Drives the questionnaire: stage 0 is the intro, stages 1 to 5 show the questions, stage 6 the

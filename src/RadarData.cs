@@ -99,7 +99,7 @@ public class RadarData : MonoBehaviour
 			{
 				incorrect++;
 			}
-			else if (tempList[tIndex].ErrorType == CRTStorage.ErrorId.NoError)
+			else if (tempList[tIndex].ErrorType == CRTStorage.ErrorId.None)
 			{
 				completions++;
 				// Only error-free trials add latency. totalLatency is not used to set any field
@@ -480,19 +480,19 @@ public class RadarData : MonoBehaviour
 	/// </summary>
 	private static RadarSchemas.PDQAnswer ConvertAnswer(int answer)
 	{
-		if (answer == (int)PDQStorage.Answers.Never)
+		if (answer == (int)QuestionaireStorage.AnswerId.Never)
 		{
 			return RadarSchemas.PDQAnswer.NEVER;
 		}
-		else if (answer == (int)PDQStorage.Answers.Rarely)
+		else if (answer == (int)QuestionaireStorage.AnswerId.Rarely)
 		{
 			return RadarSchemas.PDQAnswer.RARELY;
 		}
-		else if (answer == (int)PDQStorage.Answers.Sometimes)
+		else if (answer == (int)QuestionaireStorage.AnswerId.Sometimes)
 		{
 			return RadarSchemas.PDQAnswer.SOMETIMES;
 		}
-		else if (answer == (int)PDQStorage.Answers.Often)
+		else if (answer == (int)QuestionaireStorage.AnswerId.Often)
 		{
 			return RadarSchemas.PDQAnswer.OFTEN;
 		}

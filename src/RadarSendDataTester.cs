@@ -1,5 +1,5 @@
 using UnityEngine;
-using static RadarSchemas;
+using RadarSchemas;
 
 public class RadarSendDataTester : MonoBehaviour
 {

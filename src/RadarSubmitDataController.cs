@@ -164,7 +164,7 @@ public class RadarSubmitDataController : MonoBehaviour
         // after SubmitData or Retry.
         yield return null;
 
-        while (submissionHandler.GetState() == RadarSubmissionHandler.State.BUSY)
+        while (submissionHandler.GetState() == RadarSubmissionHandler.State.SUBMITTING)
         {
             yield return null;
         }

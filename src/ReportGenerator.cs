@@ -9,7 +9,6 @@ using UnityEngine.Networking;
 using System.Text;
 using System.Net.Mail;
 
-using cakeslice;
 using UnityEngine.SceneManagement;
 using System.Net.Mime;
 

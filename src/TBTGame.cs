@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using DG.Tweening;
-using Skella;
-using Interaxon.Libmuse;
 using System;
 
 
@@ -229,7 +227,7 @@ public class TBTGame : THINCGame
         }
         else if (Input.GetButtonDown("Fire1"))
         {
-            inputType = THINCGame.InputType.CLICK;
+            inputType = THINCGame.InputType.MOUSE;
         }
         else if (Input.anyKeyDown)
         {
@@ -249,7 +247,7 @@ public class TBTGame : THINCGame
         string stimulusValue = this.sequence.GetIndex(this.currentProbedIndex);
 
         // Click or Touch
-        if (inputType == THINCGame.InputType.CLICK || inputType == THINCGame.InputType.TOUCH)
+        if (inputType == THINCGame.InputType.MOUSE || inputType == THINCGame.InputType.TOUCH)
         {
             // Get world position click
             var mouseInWorld = this.refCamera.ScreenToWorldPoint(Input.mousePosition);
