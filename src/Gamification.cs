@@ -377,13 +377,13 @@ public class Gamification : MonoBehaviour
 	public void GamificationFinished()
 	{
 		// The session runs CRT, then NBack, then DSST, then TMT. stage holds the game that was
-		// just shown (None means CRT), so each branch moves on to the next game, and after TMT the
+		// just shown, so each branch moves on to the next game, and after TMT the
 		// session is saved.
 		if (AppManager.Instance.freePlay)
 		{
 			SceneManager.LoadScene("MenuScene");
 		}
-		else if (MasterStorage.Instance.ActiveSession.stage == AppManager.Games.None)
+		else if (MasterStorage.Instance.ActiveSession.stage == AppManager.Games.CRT)
 		{
 			MasterStorage.Instance.ActiveSession.stage = AppManager.Games.NBack;
 			SceneManager.LoadScene("InstructionsScene");
@@ -456,7 +456,7 @@ public class Gamification : MonoBehaviour
 
 				// These checks are separate ifs, not else-ifs. They still pick one branch, because
 				// each Show method only changes the display and never changes the stage.
-				if (MasterStorage.Instance.ActiveSession.stage == AppManager.Games.None)
+				if (MasterStorage.Instance.ActiveSession.stage == AppManager.Games.CRT)
 				{
 					ShowCRTMetrics();
 				}
@@ -577,7 +577,7 @@ public class Gamification : MonoBehaviour
 		}
 		else //determined by last stage played
 		{
-			if (MasterStorage.Instance.ActiveSession.stage == AppManager.Games.None)
+			if (MasterStorage.Instance.ActiveSession.stage == AppManager.Games.CRT)
 			{
 				//use CRT data in the store
 				MasterStorage.Instance.ActiveSession.CRT.SetGamificationScores();

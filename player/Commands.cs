@@ -1,0 +1,338 @@
+// Part of the player (the engine's part of starting the game): the commands read from standard input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    class Commands
+    {
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        readonly TextWriter output;
+
+        public Commands(TextWriter output) { this.output = output; }
+
+        static bool TouchPlatform => Engine.Platform == RuntimePlatform.Android || Engine.Platform == RuntimePlatform.IPhonePlayer;
+
+        public void Run(string line)
+        {
+            string verb = FirstWord(line, out string rest);
+            switch (verb)
+            {
+                case "screen": Screen(); break;
+                case "click": Click(rest); break;
+                case "type": Type(rest); break;
+                case "toggle": Toggle(rest); break;
+                case "key": Key(rest); break;
+                case "tap": Tap(rest); break;
+                case "drag": Drag(rest); break;
+                case "wait": Engine.Run(float.Parse(rest, Inv)); break;
+                case "scan": Camera.Scanned = Unquote(rest); break;
+                case "add": Add(rest); break;
+                default: throw new CommandException("unknown command " + verb);
+            }
+        }
+
+        // ---- screen ----
+
+        void Screen()
+        {
+            output.WriteLine("scene " + SceneManager.GetActiveScene().name);
+            foreach (GameObject root in Engine.Roots.ToList())
+                Print(root.transform, root.name);
+        }
+
+        void Print(Transform t, string path)
+        {
+            GameObject go = t.gameObject;
+            if (!go.activeInHierarchy)
+                return;
+
+            Button button = go.GetComponent<Button>();
+            InputField input = go.GetComponent<InputField>();
+            UnityEngine.UI.Toggle toggle = go.GetComponent<UnityEngine.UI.Toggle>();
+            Text text = go.GetComponent<Text>();
+            if (button != null)
+            {
+                Text label = go.GetComponentInChildren<Text>();
+                output.WriteLine("button " + path + " " + Quote(label != null ? label.text : "") + (button.IsInteractable() ? "" : " disabled"));
+            }
+            if (input != null)
+                output.WriteLine("input " + path + " " + Quote(input.text));
+            if (toggle != null)
+                output.WriteLine("toggle " + path + " " + (toggle.isOn ? "on" : "off"));
+            if (text != null && text.enabled && !IsButtonLabel(text))
+                output.WriteLine("text " + path + " " + Quote(text.text));
+
+            SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+            MeshRenderer mesh = go.GetComponent<MeshRenderer>();
+            LineRenderer line = go.GetComponent<LineRenderer>();
+            TextMesh textMesh = go.GetComponent<TextMesh>();
+            Collider collider = go.GetComponent<Collider>();
+            if (sprite != null || mesh != null || line != null || textMesh != null || collider != null)
+            {
+                var s = new StringBuilder("object " + path + " pos=" + Vec(t.position));
+                if (sprite != null && sprite.sprite != null)
+                    s.Append(" sprite=" + sprite.sprite.name);
+                if (textMesh != null)
+                    s.Append(" text=" + Quote(textMesh.text));
+                if (line != null)
+                {
+                    s.Append(" points=[");
+                    for (int i = 0; i < line.positionCount; i++)
+                        s.Append((i > 0 ? ", " : "") + Vec(line.GetPosition(i)));
+                    s.Append("]");
+                }
+                output.WriteLine(s);
+            }
+
+            foreach (Transform child in Children(t))
+                Print(child, path + "/" + child.name);
+        }
+
+        /// <summary>A Text that is the label of its parent's Button is printed with the button.</summary>
+        static bool IsButtonLabel(Text text)
+        {
+            Transform parent = text.transform.parent;
+            if (parent == null)
+                return false;
+            Button button = parent.GetComponent<Button>();
+            return button != null && button.GetComponentInChildren<Text>() == text;
+        }
+
+        static string Vec(Vector3 v) => "(" + v.x.ToString("0.##", Inv) + ", " + v.y.ToString("0.##", Inv) + ")";
+
+        static string Quote(string s) =>
+            "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "").Replace("\n", "\\n") + "\"";
+
+        // ---- UI commands ----
+
+        void Click(string path)
+        {
+            GameObject go = Find(path);
+            Button button = go.GetComponent<Button>();
+            if (button == null)
+                throw new CommandException(path + " has no Button");
+            if (!go.activeInHierarchy || !button.IsInteractable())
+                throw new CommandException(path + " is not active and interactable");
+            button.onClick.Invoke();
+            Engine.Step();
+        }
+
+        void Type(string rest)
+        {
+            string path = FirstWord(rest, out string text);
+            text = Unquote(text);
+            InputField input = Find(path).GetComponent<InputField>();
+            if (input == null)
+                throw new CommandException(path + " has no InputField");
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+            Engine.Step();
+        }
+
+        void Toggle(string path)
+        {
+            UnityEngine.UI.Toggle toggle = Find(path).GetComponent<UnityEngine.UI.Toggle>();
+            if (toggle == null)
+                throw new CommandException(path + " has no Toggle");
+            toggle.isOn = !toggle.isOn;
+            Engine.Step();
+        }
+
+        void Key(string name)
+        {
+            KeyCode key;
+            if (!Enum.TryParse(name, out key))
+                throw new CommandException("unknown key " + name);
+            Engine.PressKey(key);
+            Engine.Step();
+            Engine.Step();
+        }
+
+        // ---- pointer commands (the games) ----
+
+        static Vector3 ScreenPoint(string path)
+        {
+            GameObject go = Find(path);
+            UnityEngine.Camera camera = UnityEngine.Camera.main;
+            if (camera == null)
+                throw new CommandException("no main camera");
+            Collider collider = go.GetComponent<Collider>();
+            Vector3 world = collider != null ? collider.bounds.center : go.transform.position;
+            return camera.WorldToScreenPoint(world);
+        }
+
+        static void Pointer(Vector3 position, TouchPhase phase)
+        {
+            if (TouchPlatform)
+                Engine.SetTouch(position, phase);
+            else
+                Engine.SetPointer(position, phase != TouchPhase.Ended);
+            Engine.Step();
+            if (TouchPlatform && phase == TouchPhase.Ended)
+                Engine.EndTouch();
+        }
+
+        void Tap(string path)
+        {
+            Vector3 p = ScreenPoint(path);
+            Pointer(p, TouchPhase.Began);
+            Pointer(p, TouchPhase.Ended);
+        }
+
+        const int DragSteps = 5;
+
+        void Drag(string rest)
+        {
+            List<Vector3> points = Words(rest).Select(ScreenPoint).ToList();
+            if (points.Count < 2)
+                throw new CommandException("drag needs two objects or more");
+            Pointer(points[0], TouchPhase.Began);
+            for (int i = 1; i < points.Count; i++)
+                for (int s = 1; s <= DragSteps; s++)
+                    Pointer(Vector3.Lerp(points[i - 1], points[i], (float)s / DragSteps), TouchPhase.Moved);
+            Pointer(points[points.Count - 1], TouchPhase.Ended);
+        }
+
+        // ---- add ----
+
+        /// <summary>
+        /// The component is added to an inactive object, its fields set, then the object activated,
+        /// so that its Awake sees the values (as with a scene object).
+        /// </summary>
+        void Add(string rest)
+        {
+            List<string> words = Words(rest);
+            if (words.Count == 0)
+                throw new CommandException("add needs a component name");
+            System.Type type = typeof(AppManager).Assembly.GetTypes()
+                .FirstOrDefault(t => t.Name == words[0] && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
+            if (type == null)
+                throw new CommandException("no MonoBehaviour " + words[0]);
+
+            var go = new GameObject(type.Name);
+            go.SetActive(false);
+            Component component = (Component)typeof(GameObject).GetMethods()
+                .First(m => m.Name == "AddComponent" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0)
+                .MakeGenericMethod(type).Invoke(go, null);
+            foreach (string assignment in words.Skip(1))
+            {
+                int eq = assignment.IndexOf('=');
+                if (eq <= 0)
+                    throw new CommandException("expected field=value: " + assignment);
+                string name = assignment.Substring(0, eq);
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field == null)
+                    throw new CommandException(type.Name + " has no field " + name);
+                field.SetValue(component, Parse(assignment.Substring(eq + 1), field.FieldType));
+            }
+            go.SetActive(true);
+            Engine.Step();
+        }
+
+        static object Parse(string value, System.Type type)
+        {
+            if (type == typeof(string)) return value;
+            if (type == typeof(int)) return int.Parse(value, Inv);
+            if (type == typeof(float)) return float.Parse(value, Inv);
+            if (type == typeof(bool)) return bool.Parse(value);
+            if (type.IsEnum) return Enum.Parse(type, value);
+            throw new CommandException("cannot set a field of type " + type.Name);
+        }
+
+        // ---- paths ----
+
+        static IEnumerable<Transform> Children(Transform t)
+        {
+            var list = new List<Transform>();
+            for (int i = 0; i < t.childCount; i++)
+                list.Add(t.GetChild(i));
+            return list;
+        }
+
+        static void Collect(Transform t, string path, List<KeyValuePair<string, GameObject>> all)
+        {
+            all.Add(new KeyValuePair<string, GameObject>(path, t.gameObject));
+            foreach (Transform child in Children(t))
+                Collect(child, path + "/" + child.name, all);
+        }
+
+        /// <summary>
+        /// The object with that full path, or else the one whose path ends with it; when several
+        /// match, the active ones are preferred.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            path = Unquote(path);
+            var all = new List<KeyValuePair<string, GameObject>>();
+            foreach (GameObject root in Engine.Roots.ToList())
+                Collect(root.transform, root.name, all);
+
+            var matches = all.Where(p => p.Key == path).ToList();
+            if (matches.Count == 0)
+                matches = all.Where(p => p.Key.EndsWith("/" + path)).ToList();
+            if (matches.Count > 1 && matches.Any(p => p.Value.activeInHierarchy))
+                matches = matches.Where(p => p.Value.activeInHierarchy).ToList();
+            if (matches.Count == 0)
+                throw new CommandException("no object " + path);
+            if (matches.Count > 1)
+                throw new CommandException(path + " is ambiguous: " + string.Join(", ", matches.Select(p => p.Key)));
+            return matches[0].Value;
+        }
+
+        // ---- words ----
+
+        static string FirstWord(string line, out string rest)
+        {
+            line = line.Trim();
+            int end;
+            if (line.StartsWith("\""))
+            {
+                end = line.IndexOf('"', 1);
+                end = end < 0 ? line.Length : end + 1;
+            }
+            else
+            {
+                end = line.IndexOf(' ');
+                if (end < 0) end = line.Length;
+            }
+            rest = line.Substring(end).Trim();
+            return Unquote(line.Substring(0, end));
+        }
+
+        /// <summary>Space-separated words; a word may be in double quotes (also after name=).</summary>
+        static List<string> Words(string s)
+        {
+            var words = new List<string>();
+            var word = new StringBuilder();
+            bool quoted = false, any = false;
+            foreach (char c in s)
+            {
+                if (c == '"') { quoted = !quoted; any = true; }
+                else if (c == ' ' && !quoted)
+                {
+                    if (any) words.Add(word.ToString());
+                    word.Clear();
+                    any = false;
+                }
+                else { word.Append(c); any = true; }
+            }
+            if (any) words.Add(word.ToString());
+            return words;
+        }
+
+        static string Unquote(string s)
+        {
+            s = s.Trim();
+            return s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
+        }
+    }
+}

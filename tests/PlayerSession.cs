@@ -1,0 +1,123 @@
+// Test harness: runs Player.exe under mono in its own temporary data folder and talks to it line by line.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace Tests
+{
+    /// <summary>
+    /// One player process (the game's scripts keep static state, so each scenario gets its own).
+    /// Send writes one command and returns the lines printed since the previous command ended, up to
+    /// and including its "ok" or "error: …" line (the first reply also holds the start-up log).
+    /// </summary>
+    public sealed class PlayerSession : IDisposable
+    {
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(120);
+
+        public string DataPath { get; }
+        public List<string> Output { get; } = new List<string>();
+        public int? ExitCode { get; private set; }
+
+        readonly Process process;
+        readonly StreamWriter input;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        readonly StringBuilder errors = new StringBuilder();
+
+        /// <summary>Options as on the command line, e.g. "--variant", "research"; --data is a new temporary folder unless given.</summary>
+        public PlayerSession(params string[] options)
+        {
+            DataPath = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataPath);
+
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe");
+            if (!File.Exists(exe))
+                exe = Path.Combine(Path.GetDirectoryName(typeof(PlayerSession).Assembly.Location), "Player.exe");
+
+            var args = new StringBuilder(Quote(exe));
+            if (Array.IndexOf(options, "--data") < 0)
+                args.Append(" --data ").Append(Quote(DataPath));
+            foreach (string option in options)
+                args.Append(' ').Append(Quote(option));
+
+            var start = new ProcessStartInfo("mono", args.ToString())
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = new UTF8Encoding(false),
+                StandardErrorEncoding = new UTF8Encoding(false),
+                WorkingDirectory = Path.GetDirectoryName(exe),
+            };
+            process = new Process { StartInfo = start };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            input = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+        }
+
+        /// <summary>Sends one command and returns its reply, ending with "ok" or "error: …".</summary>
+        public List<string> Send(string command)
+        {
+            input.WriteLine(command);
+            var reply = new List<string>();
+            while (true)
+            {
+                string line;
+                if (!lines.TryTake(out line, Timeout))
+                {
+                    string what = lines.IsCompleted ? "the player ended during '" : "no reply to '";
+                    throw new Exception(what + command + "'; so far:\n" + string.Join("\n", reply) + Errors());
+                }
+                reply.Add(line);
+                Output.Add(line);
+                if (line == "ok" || line.StartsWith("error: "))
+                    return reply;
+            }
+        }
+
+        /// <summary>Sends a command that must succeed.</summary>
+        public List<string> Ok(string command)
+        {
+            List<string> reply = Send(command);
+            if (reply[reply.Count - 1] != "ok")
+                throw new Exception("'" + command + "' failed:\n" + string.Join("\n", reply) + Errors());
+            return reply;
+        }
+
+        /// <summary>Sends quit, waits for the exit and returns the exit code.</summary>
+        public int Quit()
+        {
+            if (!process.HasExited)
+            {
+                try { input.WriteLine("quit"); input.Close(); } catch (IOException) { }
+                if (!process.WaitForExit((int)Timeout.TotalMilliseconds))
+                    process.Kill();
+            }
+            process.WaitForExit();
+            ExitCode = process.ExitCode;
+            return process.ExitCode;
+        }
+
+        /// <summary>What the player wrote to standard error.</summary>
+        public string Errors()
+        {
+            lock (errors)
+                return errors.Length == 0 ? "" : "\nstderr:\n" + errors;
+        }
+
+        public void Dispose()
+        {
+            try { Quit(); } catch (Exception) { }
+            process.Dispose();
+            try { Directory.Delete(DataPath, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+
+        static string Quote(string s) => "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+    }
+}
