@@ -109,7 +109,8 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal float duration, delay, delayLeft, elapsed;
+        internal float duration, delay;
+        internal double delayLeft, elapsed; // double: sixty frames of 1/60 s add up to a full second
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
@@ -127,7 +128,7 @@ namespace DG.Tweening
         public float Duration() { return loops < 0 ? float.PositiveInfinity : duration * loops; }
 
         // Advances a top-level tween; true when it has completed.
-        internal bool Update(float dt)
+        internal bool Update(double dt)
         {
             if (!playing) return false;
             if (delayLeft > 0)
@@ -142,14 +143,14 @@ namespace DG.Tweening
         }
 
         // Puts the tween at a time after its delay; true when that is past its end.
-        internal bool Goto(float pos)
+        internal bool Goto(double pos)
         {
             if (!started) { started = true; Startup(); }
-            bool complete = loops >= 0 && pos >= duration * loops;
+            bool complete = loops >= 0 && pos >= (double)duration * loops;
             int loop;
             float t;
             if (complete || duration <= 0) { loop = Math.Max(loops, 1) - 1; t = 1; }
-            else { loop = (int)(pos / duration); t = (pos - loop * duration) / duration; }
+            else { loop = (int)(pos / duration); t = (float)((pos - (double)loop * duration) / duration); }
             if (loopType == LoopType.Yoyo && loop % 2 == 1) t = 1 - t;
             Apply(t);
             return complete;
@@ -229,7 +230,7 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         // A finished tween is always dropped: nothing in the code restarts one.
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = t.delayLeft = delay; return t; }
+        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; t.delayLeft = delay; return t; }
         // The engine stand-in has no time scale, so scaled and unscaled time are the same.
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { return t; }
         public static T From<T>(this T t) where T : Tweener { t.from = true; return t; }

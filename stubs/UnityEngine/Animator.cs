@@ -115,9 +115,6 @@ namespace UnityEngine
                 triggers.Add(id);
         }
 
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id) { triggers.Remove(id); }
-
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value)
         {
@@ -136,22 +133,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { floats[id] = value; }
-
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { bool v; return bools.TryGetValue(id, out v) && v; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; ints.TryGetValue(id, out v); return v; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { float v; floats.TryGetValue(id, out v); return v; }
-
-        public void Play(string stateName) { Play(stateName, -1, 0); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            Enter(stateName);
-            if (state == stateName)
-                this.normalizedTime = normalizedTime;
-        }
 
         public bool isInitialized { get { return gameObject.activeInHierarchy && !gameObject.InPrefab; } }
 
@@ -186,7 +167,6 @@ namespace UnityEngine
         string ShortName { get { int dot = stateName.LastIndexOf('.'); return dot < 0 ? stateName : stateName.Substring(dot + 1); } }
 
         public int fullPathHash { get { return Animator.StringToHash(stateName); } }
-        public int shortNameHash { get { return Animator.StringToHash(ShortName); } }
         public float normalizedTime { get { return time; } }
         public float length { get { return clipLength; } }
     }

@@ -33,13 +33,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.WriteLog(Text(message)); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Engine.WriteLog("Warning: " + Text(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Engine.WriteLog("Error: " + Text(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         // One line: the exception, its message and where it was thrown.
         public static void LogException(Exception exception)
@@ -53,11 +48,6 @@ namespace UnityEngine
             }
             Engine.WriteLog("Exception: " + exception.GetType().Name + ": " + exception.Message + where);
         }
-
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + Text(message)); }
 
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }

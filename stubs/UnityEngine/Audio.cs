@@ -5,10 +5,8 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool loop { get; set; }
         public float volume { get; set; } = 1f;
         public float spatialBlend { get; set; }
-        public bool isPlaying { get { return false; } }
 
         static void Played(AudioClip c)
         {
@@ -19,7 +17,5 @@ namespace UnityEngine
         public void Play() { Played(clip); }
         public void PlayDelayed(float delay) { Played(clip); }
         public void PlayOneShot(AudioClip clip) { Played(clip); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { Played(clip); }
-        public void Stop() { }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -59,8 +58,6 @@ namespace UnityEngine
             get { return parentT; }
             set { SetParent(value, true); }
         }
-
-        public Transform root { get { return go.Root.transform; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -128,8 +125,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (parentT == null)
@@ -137,17 +132,6 @@ namespace UnityEngine
             List<Transform> list = parentT.children;
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentT)
-                if (t == p)
-                    return true;
-            return false;
         }
 
         // ---- position, rotation, scale ----
@@ -197,8 +181,6 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-        public void Translate(Vector3 translation) { localPos = localPos + localRot * translation; }
 
         static Quaternion Inverse(Quaternion q)
         {

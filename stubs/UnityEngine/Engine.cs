@@ -135,7 +135,6 @@ namespace UnityEngine
             frameCount = 0;
             levelLoadTime = 0;
             Time.fixedDeltaTime = 0.02f;
-            Time.timeScale = 1f;
             Application.targetFrameRate = -1;
             QuitRequested = false;
             Directory.CreateDirectory(dataPath);
@@ -385,16 +384,6 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour owner, string method, float delay)
         {
             invokes.Add(new PendingInvoke { owner = owner, method = method, due = time + Math.Max(0, delay), seq = ++invokeSeq });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => i.owner == owner && (method == null || i.method == method));
         }
 
         const double Epsilon = 1e-5;

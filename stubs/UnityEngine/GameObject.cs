@@ -183,18 +183,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transformField; t != null; t = t.parentT)
-                if (t.go.activeInHierarchy)
-                {
-                    T c = t.go.GetComponent<T>();
-                    if (c != null)
-                        return c;
-                }
-            return default(T);
-        }
-
         // ---- find ----
 
         public static GameObject Find(string name)
@@ -219,9 +207,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        public static GameObject FindWithTag(string tag)
+        public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in Engine.WorldObjects(false))
                 if (go.tagField == tag)

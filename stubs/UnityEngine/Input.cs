@@ -80,7 +80,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key) || (key == KeyCode.Mouse0 && mouseDown); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key) || (key == KeyCode.Mouse0 && mouseUp); }
 
-        public static bool anyKey { get { return held.Count > 0 || mouseHeld; } }
         public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 
         public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
@@ -90,7 +89,6 @@ namespace UnityEngine
         // "Fire1" is the left mouse button.
         public static bool GetButton(string buttonName) { return buttonName == "Fire1" && mouseHeld; }
         public static bool GetButtonDown(string buttonName) { return buttonName == "Fire1" && mouseDown; }
-        public static bool GetButtonUp(string buttonName) { return buttonName == "Fire1" && mouseUp; }
 
         public static Vector3 mousePosition { get { return mouse; } }
 

@@ -55,14 +55,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
 
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
         public static void print(object message) { Debug.Log(message); }
     }
 

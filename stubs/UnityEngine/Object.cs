@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
@@ -44,8 +42,6 @@ namespace UnityEngine
         // ---- destroy ----
 
         public static void Destroy(Object obj) { Engine.Destroy(obj, 0); }
-
-        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
@@ -77,16 +73,6 @@ namespace UnityEngine
                         return c;
             }
             return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (GameObject go in Engine.WorldObjects(false))
-                foreach (Component c in go.components)
-                    if (c is T)
-                        list.Add((T)(Object)c);
-            return list.ToArray();
         }
 
         // ---- instantiate ----

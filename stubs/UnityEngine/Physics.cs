@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
         internal virtual Vector3 LocalSize { get { return Vector3.one; } }
@@ -82,7 +81,6 @@ namespace UnityEngine
         Vector3 force;
 
         public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
 
         public void AddForce(Vector3 force) { this.force = this.force + force; }
@@ -95,7 +93,7 @@ namespace UnityEngine
                 force = Vector3.zero;
                 return;
             }
-            velocity = velocity + force * (dt / mass);
+            velocity = velocity + force * dt;
             force = Vector3.zero;
             transform.position = transform.position + velocity * dt;
         }

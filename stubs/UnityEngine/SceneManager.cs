@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { sceneName = name; }
 
         public string name { get { return sceneName; } }
-        public bool isLoaded { get { return sceneName != null; } }
 
         public GameObject[] GetRootGameObjects()
         {

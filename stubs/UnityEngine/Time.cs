@@ -5,10 +5,7 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Engine.time; } }
         public static float deltaTime { get { return Engine.FrameTime; } }
-        public static float unscaledTime { get { return (float)Engine.time; } }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get { return (float)Engine.time; } }
         public static float timeSinceLevelLoad { get { return (float)(Engine.time - Engine.levelLoadTime); } }
         public static int frameCount { get { return Engine.frameCount; } }
