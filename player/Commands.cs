@@ -34,7 +34,7 @@ namespace Player
                 case "tap": Tap(rest); break;
                 case "drag": Drag(rest); break;
                 case "wait": Engine.Run(float.Parse(rest, Inv)); break;
-                case "scan": Camera.Scanned = Unquote(rest); break;
+                case "scan": Engine.CameraQRCode = Unquote(rest); break;
                 case "add": Add(rest); break;
                 default: throw new CommandException("unknown command " + verb);
             }
@@ -54,6 +54,10 @@ namespace Player
             GameObject go = t.gameObject;
             if (!go.activeInHierarchy)
                 return;
+            // A CanvasGroup at alpha 0 draws nothing below it.
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.enabled && group.alpha <= 0f)
+                return;
 
             Button button = go.GetComponent<Button>();
             InputField input = go.GetComponent<InputField>();
@@ -70,6 +74,10 @@ namespace Player
                 output.WriteLine("toggle " + path + " " + (toggle.isOn ? "on" : "off"));
             if (text != null && text.enabled && !IsButtonLabel(text))
                 output.WriteLine("text " + path + " " + Quote(text.text));
+            // A UI image with a sprite (graph points, balls): its local position and colour.
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.enabled && image.sprite != null)
+                output.WriteLine("image " + path + " local=" + Vec(t.localPosition) + " colour=" + Hex(image.color) + " sprite=" + image.sprite.name);
 
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
             MeshRenderer mesh = go.GetComponent<MeshRenderer>();
@@ -107,6 +115,9 @@ namespace Player
             return button != null && button.GetComponentInChildren<Text>() == text;
         }
 
+        static string Hex(Color c) =>
+            "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(f => ((int)Math.Round(Mathf.Clamp01(f) * 255)).ToString("X2")));
+
         static string Vec(Vector3 v) => "(" + v.x.ToString("0.##", Inv) + ", " + v.y.ToString("0.##", Inv) + ")";
 
         static string Quote(string s) =>
@@ -122,7 +133,7 @@ namespace Player
                 throw new CommandException(path + " has no Button");
             if (!go.activeInHierarchy || !button.IsInteractable())
                 throw new CommandException(path + " is not active and interactable");
-            button.onClick.Invoke();
+            Engine.Post(button.onClick.Invoke);
             Engine.Step();
         }
 
@@ -133,8 +144,7 @@ namespace Player
             InputField input = Find(path).GetComponent<InputField>();
             if (input == null)
                 throw new CommandException(path + " has no InputField");
-            input.text = text;
-            input.onEndEdit.Invoke(text);
+            Engine.Post(() => { input.text = text; input.onEndEdit.Invoke(text); });
             Engine.Step();
         }
 
@@ -143,7 +153,7 @@ namespace Player
             UnityEngine.UI.Toggle toggle = Find(path).GetComponent<UnityEngine.UI.Toggle>();
             if (toggle == null)
                 throw new CommandException(path + " has no Toggle");
-            toggle.isOn = !toggle.isOn;
+            Engine.Post(() => toggle.isOn = !toggle.isOn);
             Engine.Step();
         }
 
@@ -167,7 +177,8 @@ namespace Player
                 throw new CommandException("no main camera");
             Collider collider = go.GetComponent<Collider>();
             Vector3 world = collider != null ? collider.bounds.center : go.transform.position;
-            return camera.WorldToScreenPoint(world);
+            Vector3 screen = camera.WorldToScreenPoint(world);
+            return new Vector3(screen.x, screen.y, 0);   // a pointer's screen position has z 0
         }
 
         static void Pointer(Vector3 position, TouchPhase phase)
@@ -178,7 +189,11 @@ namespace Player
                 Engine.SetPointer(position, phase != TouchPhase.Ended);
             Engine.Step();
             if (TouchPlatform && phase == TouchPhase.Ended)
+            {
+                // One frame without the touch, so that a lifted finger is seen before the next one lands.
                 Engine.EndTouch();
+                Engine.Step();
+            }
         }
 
         void Tap(string path)

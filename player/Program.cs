@@ -26,6 +26,7 @@ namespace Player
 
             string data = "./data";
             string platform = "Windows";
+            string partnerUrl = null;
             for (int i = 0; i < args.Length; i++)
             {
                 string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -35,8 +36,9 @@ namespace Player
                     case "--variant": Variant = value; i++; break;
                     case "--platform": platform = value; i++; break;
                     case "--scene": StartScene = value; i++; break;
+                    case "--partner-url": partnerUrl = value; i++; break;
                     default:
-                        Console.Error.WriteLine("usage: Player.exe [--data DIR] [--variant clinic|research|partner] [--platform Windows|OSX|Linux|Android|IOS|WebGL] [--scene NAME]");
+                        Console.Error.WriteLine("usage: Player.exe [--data DIR] [--variant clinic|research|partner] [--platform Windows|OSX|Linux|Android|IOS|WebGL] [--scene NAME] [--partner-url URL]");
                         return 2;
                 }
             }
@@ -58,6 +60,8 @@ namespace Player
 
             Engine.Log = new LogWriter(output);
             Engine.Reset(Path.GetFullPath(data));
+            if (partnerUrl != null)
+                PlayerPrefs.SetString(THINC.WebSubmission.ServerURLKey, partnerUrl);
             RegisterScenes();
             RunInitializeOnLoadMethods();
             Engine.LoadScene("AppEntry");

@@ -51,6 +51,12 @@ public class AppManager : Singleton<AppManager>
 
     void Start()
     {
+        // Only the clinic menu has a user screen; the other variants keep their data as user 0.
+        if (menuScene != "MenuScene" && !PlayerPrefs.HasKey("SelectedUser"))
+        {
+            PlayerPrefs.SetInt("SelectedUser", 0);
+            MasterStorage.NewInstance();
+        }
         SceneManager.LoadScene(menuScene);
     }
 

@@ -59,6 +59,18 @@ public class InterGameScene : MonoBehaviour
         {
             border.enabled = true;
             gameInfoPanel.anchoredPosition = new Vector2(0, 110);
+
+            // The partner variant submits each test from here; the research platform's menu
+            // submits its own.
+            if (AppManager.Instance.menuScene == "AndMeIntro")
+            {
+                WebSubmission ws = Singleton<WebSubmission>.Instance;
+                ws.SubmitDataPDQ(AndMeData.QData(MasterStorage.Instance.ActiveSession), QSuccess, QFail);
+                ws.SubmitDataCRT(AndMeData.CRTData(MasterStorage.Instance.ActiveSession), CSuccess, CFail);
+                ws.SubmitDataTBT(AndMeData.TBTData(MasterStorage.Instance.ActiveSession), NSuccess, NFail);
+                ws.SubmitDataDSS(AndMeData.DSSData(MasterStorage.Instance.ActiveSession), DSuccess, DFail);
+                ws.SubmitDataTMT(AndMeData.TMTData(MasterStorage.Instance.ActiveSession), TSuccess, TFail);
+            }
         }
     }
 
@@ -129,9 +141,23 @@ public class InterGameScene : MonoBehaviour
         stage++;
     }
 
+    /// <summary>
+    /// The end button: while a partner submission has failed it resends the failed tests, once all
+    /// are sent it saves the completed session and goes back to the variant's menu.
+    /// </summary>
     public void End()
     {
-        SceneManager.LoadScene("MainMenuScreen");
+        if (!DataSentOK && AppManager.Instance.menuScene == "AndMeIntro")
+        {
+            resending = true;
+            resendingIndicator.SetActive(true);
+            coroutineRef = StartCoroutine(RetrySubmission());
+            StartCoroutine(RetrySubmissionMonitor());
+            return;
+        }
+
+        MasterStorage.Instance.SaveCompletedSession();
+        SceneManager.LoadScene(AppManager.Instance.menuScene);
     }
 
     private IEnumerator RetrySubmissionMonitor()

@@ -123,10 +123,12 @@ public class MenuManager : MonoBehaviour
         else if (SceneManager.GetActiveScene().name == "RadarMenu")
         {
             // On later loads, unsent data takes priority over login. A missing "RadarLoggedIn" key
-            // reads as 0, which means not logged in.
+            // reads as 0, which means not logged in. On the first load the language screen comes
+            // first, and a returning user goes back from it to the screen a later load would show.
             if (isFirstLoad)
             {
                 isFirstLoad = false;
+                currentScreen = AppManager.HasUnsentRadarData ? "RadarSubmitDataScreen" : PlayerPrefs.GetInt("RadarLoggedIn", 0) == 0 ? "RadarQRLoginScreen" : "RadarBeginTestScreen";
                 ShowScreen("LanguageSelectScreen");
             }
             else if (AppManager.HasUnsentRadarData)

@@ -1,9 +1,10 @@
 public class RadarConfig
 {
     /// <summary>
-    /// Every schema URL is built from this base when the class is first initialised.
+    /// Every schema URL is built from this base when the class is first initialised. PlayerPrefs
+    /// "RadarServerURL", when set, replaces the default server.
     /// </summary>
-    public static readonly string serverURL = "https://submission-server.example/";
+    public static readonly string serverURL = UnityEngine.PlayerPrefs.GetString("RadarServerURL", "https://submission-server.example/");
     public static readonly string topicPath = "kafka/topics/";
     public static readonly string getSchemaPath = "schema/subjects/";
     public static readonly string getSchemaURL = serverURL + getSchemaPath;

@@ -13,6 +13,7 @@ namespace Player.Scenes
             GameObject go = Ui.Object(null, "AppManager");
             AppManager appManager = go.AddComponent<AppManager>();
             Strings strings = go.AddComponent<Strings>();
+            appManager.transitionSound = new AudioClip { name = "Transition" };
 
             // Resources/Strings: one "key<TAB>value" a line, keys like English_Save.
             TextAsset table = Resources.Load<TextAsset>("Strings");

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace Player.Scenes
 {
     /// <summary>
-    /// The canvas in use (CanvasSTD or CanvasPhone, the other would destroy itself) with the
-    /// InstructionsManager, QuitPopup, the splash screens Splash&lt;Game&gt; with their quit, play
+    /// The canvas in use (CanvasSTD, or CanvasPhone with phone visuals) with the InstructionsManager,
+    /// QuitPopup, the splash screens Splash&lt;Game&gt; with their quit, play
     /// and instructions buttons, and the tutorial screens Tutorial&lt;Game&gt; (IntructionsScreen pages,
     /// PrevButton and NextButton). The NBack, DSST and TMT tutorial pages are filled by the
     /// FillTutorial methods in the files beside this one; the manager is on the screen's parent.

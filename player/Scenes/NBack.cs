@@ -16,9 +16,7 @@ namespace Player.Scenes
             UnityEngine.Camera camera = Ui.Camera("Main Camera", "MainCamera");
             camera.transform.position = new Vector3(0f, 0f, -10f);
 
-            GameObject perf = Ui.Object(null, "PerfTracker", "PerfTracker");
-            perf.AddComponent<Text>();
-            perf.AddComponent<PerformanceTracker>();
+            Ui.Object(null, "PerfTracker", "PerfTracker").AddComponent<PerformanceTracker>();
 
             // The probed node stops here; the renderer only shows the spot on the screen.
             GameObject inputArea = Ui.Object(null, "InputArea");

@@ -39,6 +39,10 @@ namespace UnityEngine
         public static event Action Frame;
         public static event Action Resetting;
 
+        // Host input that the event system delivers during the next frame's Update (a click, a typed text).
+        static readonly List<Action> posted = new List<Action>();
+        public static void Post(Action action) { posted.Add(action); }
+
         public static TextWriter Log { get { return log; } set { log = value ?? Console.Out; } }
 
         internal static void WriteLog(string line)
@@ -126,6 +130,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
+            posted.Clear();
             pendingScene = null;
             pendingAwake = null;
             building = 0;
@@ -443,6 +448,12 @@ namespace UnityEngine
                     if (c is Rigidbody && Live(c))
                         ((Rigidbody)c).Simulate(FrameTime);
                 RunStarts();
+                foreach (Action a in posted.ToArray())
+                {
+                    posted.Remove(a);
+                    try { a(); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                     if (mb.started && mb.UpdateMethod(false) != null && mb.enabled && Live(mb))
                         Messages.Call(mb, mb.UpdateMethod(false));
@@ -531,5 +542,8 @@ namespace UnityEngine
             Input.pendingTouchSet = true;
             Input.pendingTouch = null;
         }
+
+        /// <summary>The text of the QR code held up to the camera (null: none); WebCamTexture frames show it.</summary>
+        public static string CameraQRCode;
     }
 }

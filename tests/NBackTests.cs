@@ -1,0 +1,92 @@
+// Tests: the NBack (Symbol Check) game, its tutorial and its result.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    public class NBackTests
+    {
+        static readonly string[] Keys = { "A", "S", "D", "F", "G" };
+        const string Glyphs = "12356";
+
+        /// <summary>The glyph of the probed node: the node where the timer is.</summary>
+        static string Probed(PlayerSession player)
+        {
+            var screen = player.Ok("screen");
+            string timer = screen.First(l => l.StartsWith("object refDisplayTimer ")).Split(new[] { " pos=" }, StringSplitOptions.None)[1];
+            return screen.Select(l => Regex.Match(l, @"^object TBTGame/(\d) pos=(.*)$"))
+                .First(m => m.Success && m.Groups[2].Value == timer).Groups[1].Value;
+        }
+
+        static string Key(string glyph) => Keys[Glyphs.IndexOf(glyph)];
+
+        static string Other(string glyph) => Glyphs.First(g => g.ToString() != glyph).ToString();
+
+        static string NewUserFolder()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"SelectedUser\": 2 }");
+            return data;
+        }
+
+        /// <summary>
+        /// Six practice trials answered wrong, then forty recorded ones: right by key, wrong, right by
+        /// tap, a timeout, the rest right. Only the recorded ones are stored, each as answered, and the
+        /// game ends after the last of them.
+        /// </summary>
+        [Fact]
+        public void OnlyRecordedTrialsAreStoredAsAnswered()
+        {
+            string data = NewUserFolder();
+            try
+            {
+                string sequence;
+                using (var player = new PlayerSession("--data", data, "--scene", "NBack"))
+                {
+                    player.Ok("wait 3");
+                    sequence = player.Output.Select(l => Regex.Match(l, @"Sequence: (\d+)")).First(m => m.Success).Groups[1].Value;
+                    for (int i = 0; i < 46; i++)
+                    {
+                        string glyph = Probed(player);
+                        Assert.Equal(sequence[i].ToString(), glyph);
+                        if (i < 6 || i == 7)
+                            player.Ok("key " + Key(Other(glyph)));
+                        else if (i == 8)
+                            player.Ok("tap Buttons/" + glyph);
+                        else if (i == 9)
+                            player.Ok("wait 2.1");
+                        else
+                            player.Ok("key " + Key(glyph));
+                        player.Ok("wait 0.3");
+                    }
+                    player.Ok("wait 6");
+                    Assert.Contains("scene Results", player.Ok("screen"));
+                }
+
+                var stored = AbstractStorage.Load<NBackStorage>(Path.Combine(data, "2", "NBACK", "_adhoc_0.thinc"));
+                Assert.Equal(sequence.Substring(6, 40), string.Concat(stored.Trials.Select(t => t.Stimulus)));
+                var t0 = stored.Trials[0];
+                Assert.Equal(new object[] { t0.Stimulus, AppManager.InputTypes.Keyboard }, new object[] { t0.Response, t0.inputType });
+                var t1 = stored.Trials[1];
+                Assert.Equal(new object[] { Other(t1.Stimulus), AppManager.InputTypes.Keyboard }, new object[] { t1.Response, t1.inputType });
+                var t2 = stored.Trials[2];
+                Assert.Equal(new object[] { t2.Stimulus, AppManager.InputTypes.Mouse }, new object[] { t2.Response, t2.inputType });
+                var t3 = stored.Trials[3];
+                Assert.Equal(new object[] { null, AppManager.InputTypes.None }, new object[] { t3.Response, t3.inputType });
+                Assert.InRange(t3.LatencyInMilisecs, 2000, 2050);
+                Assert.All(stored.Trials.Where(t => t != t3), t => Assert.InRange(t.LatencyInMilisecs, 1, 1999));
+                Assert.Equal(new[] { 38, 2, 1, 36 }, new[] { stored.StoredCorrectResponses, stored.StoredIncorrectResponses, stored.StoredTimeouts, stored.StoredBestStreak });
+                Assert.Equal((38 - 28) * 167 + 2000, stored.CalculatedScore);
+                Assert.True(stored.TimeCompleted > stored.TimeStarted);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,176 @@
+// Tests: the partner variant's session and the submission of its results to the server replacement.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class PartnerTests
+    {
+        static readonly string[] Answers = { "Answer1", "Answer3", "Answer0", "Answer4", "Answer2" };
+
+        /// <summary>The server replacement on a port, keeping its records in dir.</summary>
+        static Process StartServer(int port, string dir)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
+            var server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --data \"" + dir + "\"")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+            });
+            Assert.StartsWith("listening", server.StandardOutput.ReadLine());
+            return server;
+        }
+
+        static void Stop(Process server)
+        {
+            server.StandardInput.WriteLine("quit");
+            server.WaitForExit();
+            server.Dispose();
+        }
+
+        static string[] Tests(string dir) =>
+            File.ReadAllLines(Path.Combine(dir, "partner.jsonl")).Select(l => (string)JObject.Parse(l)["test"]).ToArray();
+
+        static string Scene(PlayerSession player) => player.Ok("screen")[0];
+
+        static void WaitFor(PlayerSession player, string scene)
+        {
+            for (int i = 0; i < 300 && Scene(player) != "scene " + scene; i++)
+                player.Ok("wait 1");
+            Assert.Equal("scene " + scene, Scene(player));
+        }
+
+        /// <summary>
+        /// From the intro: the questionnaire, then each game through its instructions; the games
+        /// but TMT run out their time, TMT is dragged node to node. Ends on the stage 5 panel.
+        /// </summary>
+        static void PlaySession(PlayerSession player)
+        {
+            player.Ok("click BeginTestButton");
+            WaitFor(player, "Questionnaire");
+            player.Ok("click IntroButton");
+            foreach (string answer in Answers)
+                player.Ok("click " + answer);
+            player.Ok("click OutroButton");
+            foreach (string game in new[] { "CRT", "NBack", "DSST", "TMT" })
+            {
+                WaitFor(player, "InstructionsScene");
+                player.Ok("click InstructionsButton");
+                while (Scene(player) == "scene InstructionsScene")
+                    player.Ok("click NextButton");
+                Assert.Equal("scene " + game, Scene(player));
+            }
+            string[] nodes = null, previous;
+            do
+            {
+                previous = nodes;
+                player.Ok("wait 0.5");
+                nodes = player.Ok("screen").Where(l => l.StartsWith("object NodeSequence/")).ToArray();
+            }
+            while (nodes.Length != 18 || previous == null || !nodes.SequenceEqual(previous));
+            player.Ok("drag " + string.Join(" ", nodes.Select(l => l.Split(' ')[1])));
+            WaitFor(player, "InterGameScene");
+            player.Ok("wait 1");
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void ASessionSubmitsItsFiveTestsAndEnds()
+        {
+            int port = FreePort();
+            string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+            Process server = StartServer(port, dir);
+            try
+            {
+                using (var player = new PlayerSession("--variant", "partner", "--partner-url", "http://127.0.0.1:" + port))
+                {
+                    PlaySession(player);
+                    var screen = player.Ok("screen");
+                    Assert.Contains("text Canvas/InterGameScreen/GameInfoPanel/Questionnaire/Result \"Completed\"", screen);
+                    Assert.Contains("text Canvas/InterGameScreen/SubmissionEnd \"Test completed!\\nThank you for participating.\"", screen);
+                    Assert.Contains("button Canvas/InterGameScreen/EndButton \"End Test\"", screen);
+
+                    JObject[] records = File.ReadAllLines(Path.Combine(dir, "partner.jsonl")).Select(JObject.Parse).ToArray();
+                    Assert.Equal(new[] { "pdq", "crt", "tbt", "dss", "tmt" }, records.Select(r => (string)r["test"]));
+                    JToken pdq = records[0]["body"];
+                    // Answers 1, 3, 0, 4, 2 are Rarely, Often, Never, VeryOften, Sometimes (ids 2, 4, 1, 5, 3).
+                    Assert.Equal(new[] { 2, 4, 1, 5, 3 }, Enumerable.Range(2, 5).Select(i => (int)pdq["weltatia_pdq500" + i]));
+                    Assert.Equal(600 + 200 + 800 + 0 + 400, (int)pdq["weltatia_pdq5001"]);
+                    string csv = (string)records[1]["body"]["weltatia_sg004"];
+                    Assert.StartsWith("CRT,", csv);
+                    Assert.Contains(",Timeout,", csv);
+
+                    player.Ok("click EndButton");
+                    Assert.Equal("scene AndMeIntro", Scene(player));
+                    Assert.True(File.Exists(Path.Combine(player.DataPath, "0", "Sessions", " 0.thinc")));
+                    Assert.Equal(5, Tests(dir).Length);
+                }
+            }
+            finally
+            {
+                Stop(server);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void RetrySendsOnlyTheFailedTests()
+        {
+            int port = FreePort();
+            string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+            Process server = null;
+            try
+            {
+                using (var player = new PlayerSession("--variant", "partner", "--partner-url", "http://127.0.0.1:" + port))
+                {
+                    // No server: all five fail and the panel offers Retry.
+                    PlaySession(player);
+                    var screen = player.Ok("screen");
+                    Assert.Contains("text Canvas/InterGameScreen/SubmissionEnd \"Results submission failed.\\nPlease check your internet connection and retry.\"", screen);
+                    Assert.Contains("button Canvas/InterGameScreen/EndButton \"Retry Submission\"", screen);
+
+                    // The retry sends the questionnaire, then the server stops: the CRT fails and
+                    // the retry waits until its 20 seconds are over.
+                    server = StartServer(port, dir);
+                    player.Ok("click EndButton");
+                    Assert.Contains("text Canvas/InterGameScreen/ResendingIndicator \"Resending\"", player.Ok("screen"));
+                    Stop(server);
+                    server = null;
+                    player.Ok("wait 1");
+                    Thread.Sleep(TimeSpan.FromSeconds(20));
+                    player.Ok("wait 0.1");
+                    Assert.Contains("button Canvas/InterGameScreen/EndButton \"Retry Submission\"", player.Ok("screen"));
+
+                    server = StartServer(port, dir);
+                    player.Ok("click EndButton");
+                    player.Ok("wait 1");
+                    Assert.Contains("button Canvas/InterGameScreen/EndButton \"End Test\"", player.Ok("screen"));
+                    Assert.Equal(new[] { "pdq", "crt", "tbt", "dss", "tmt" }, Tests(dir));
+
+                    player.Ok("click EndButton");
+                    Assert.Equal("scene AndMeIntro", Scene(player));
+                }
+            }
+            finally
+            {
+                if (server != null)
+                    Stop(server);
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
