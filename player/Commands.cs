@@ -125,6 +125,15 @@ namespace Player
 
         // ---- UI commands ----
 
+        // Steps the frame that takes the input; when that frame loads a scene, one more, so that the new
+        // scene's Start has run before the next command reads the screen.
+        static void Settle()
+        {
+            Engine.Step();
+            if (Time.timeSinceLevelLoad < Engine.FrameTime * 1.5f)
+                Engine.Step();
+        }
+
         void Click(string path)
         {
             GameObject go = Find(path);
@@ -134,7 +143,7 @@ namespace Player
             if (!go.activeInHierarchy || !button.IsInteractable())
                 throw new CommandException(path + " is not active and interactable");
             Engine.Post(button.onClick.Invoke);
-            Engine.Step();
+            Settle();
         }
 
         void Type(string rest)
@@ -145,7 +154,7 @@ namespace Player
             if (input == null)
                 throw new CommandException(path + " has no InputField");
             Engine.Post(() => { input.text = text; input.onEndEdit.Invoke(text); });
-            Engine.Step();
+            Settle();
         }
 
         void Toggle(string path)
@@ -154,7 +163,7 @@ namespace Player
             if (toggle == null)
                 throw new CommandException(path + " has no Toggle");
             Engine.Post(() => toggle.isOn = !toggle.isOn);
-            Engine.Step();
+            Settle();
         }
 
         void Key(string name)
@@ -164,7 +173,7 @@ namespace Player
                 throw new CommandException("unknown key " + name);
             Engine.PressKey(key);
             Engine.Step();
-            Engine.Step();
+            Settle();
         }
 
         // ---- pointer commands (the games) ----

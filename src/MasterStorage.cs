@@ -208,12 +208,12 @@ public class MasterStorage
     }
 
     /// <summary>
-    /// No bounds check: start + count beyond the file count throws. File order is whatever
-    /// Directory.GetFiles returns.
+    /// No bounds check: start + count beyond the file count throws. Oldest first, by creation time
+    /// as in GetGameData.
     /// </summary>
     public List<SessionStorage> GetSessions(int start, int count)
     {
-        var files = Directory.GetFiles(baseSessions, "*.thinc");
+        var files = Directory.GetFiles(baseSessions, "*.thinc").OrderBy(f => File.GetCreationTime(f)).ToArray();
         List<SessionStorage> sessions = new List<SessionStorage>();
         for (int i = 0; i < count; i++)
         {
@@ -395,7 +395,11 @@ public class MasterStorage
         SaveCompletedGame(activeSession.CRT, activeSession);
         SaveCompletedGame(activeSession.DSST, activeSession);
         SaveCompletedGame(activeSession.NBack, activeSession);
-        SaveCompletedGame(activeSession.Questionaire, activeSession);
+        // The clinic's sessions have no questionnaire.
+        if (activeSession.Questionaire != null)
+        {
+            SaveCompletedGame(activeSession.Questionaire, activeSession);
+        }
         SaveCompletedGame(activeSession.TMT, activeSession);
 
         // Cleared before deleting the temp file; HasPendingSession then reports false.

@@ -1,5 +1,4 @@
 // Tests: free play of the CRT (Spotter) game: instructions, tutorial, the game, the results, the saved result.
-using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -43,6 +42,7 @@ namespace Tests
             player.Ok("click InstructionsButton");
             for (int i = 0; i < 3; i++)
                 player.Ok("click TutorialCRT/NextButton");
+            player.Ok("wait 0.05");    // the game scene starts
         }
 
         [Fact]

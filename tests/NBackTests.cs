@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -24,6 +25,69 @@ namespace Tests
         static string Key(string glyph) => Keys[Glyphs.IndexOf(glyph)];
 
         static string Other(string glyph) => Glyphs.First(g => g.ToString() != glyph).ToString();
+
+        /// <summary>A new user (1) in that language picks NBack on the main menu and opens the tutorial.</summary>
+        static PlayerSession StartTutorial(string language)
+        {
+            var player = new PlayerSession();
+            player.Ok("click " + language);
+            player.Ok("click AcceptBtn");
+            player.Ok("click AddUserBtn");
+            player.Ok("type Age 42");
+            player.Ok("click SaveBtn");
+            Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
+            player.Ok("wait 0.05");
+            player.Ok("click GameButtons/NBack");
+            player.Ok("click SplashNBack/InstructionsButton");
+            return player;
+        }
+
+        [Fact]
+        public void FreePlayFromTheMenuToTheResults()
+        {
+            using (PlayerSession player = StartTutorial("English"))
+            {
+                for (int page = 1; page <= 5; page++)
+                {
+                    var screen = player.Ok("screen");
+                    Assert.Contains(screen, l => l.StartsWith("text CanvasSTD/TutorialNBack/Page" + page + "/TBT" + page));
+                    Assert.DoesNotContain(screen, l => l.Contains("HungarianExtra"));
+                    player.Ok("click TutorialNBack/NextButton");
+                }
+                player.Ok("wait 3");
+                Assert.Contains("scene NBack", player.Ok("screen"));
+
+                // Practice right, then three recorded trials wrong and the rest right, one by a tap.
+                for (int i = 0; i < 46; i++)
+                {
+                    string glyph = Probed(player);
+                    player.Ok(i >= 6 && i < 9 ? "key " + Key(Other(glyph)) : i == 20 ? "tap Buttons/" + glyph : "key " + Key(glyph));
+                    player.Ok("wait 0.3");
+                }
+                player.Ok("wait 12");
+                var results = player.Ok("screen");
+                var stored = AbstractStorage.Load<NBackStorage>(Path.Combine(player.DataPath, "1", "NBACK", "_adhoc_0.thinc"));
+                Assert.Equal(37, stored.StoredCorrectResponses);
+                Assert.Contains("text CanvasSTD/TotalScore \"Index " + ((37 - 28) * 167 + 2000) + "\"", results);
+
+                // Replay: the splash now offers Play, which starts the game again.
+                player.Ok("click ReplayButton");
+                player.Ok("click SplashNBack/PlayButton");
+                Assert.Contains("scene NBack", player.Ok("screen"));
+            }
+        }
+
+        /// <summary>The tutorial keeps its extra rect in Hungarian only (and drops it in English, above).</summary>
+        [Fact]
+        public void HungarianTutorialKeepsItsExtraRect()
+        {
+            using (PlayerSession player = StartTutorial("Hungarian"))
+            {
+                for (int page = 1; page < 5; page++)
+                    player.Ok("click TutorialNBack/NextButton");
+                Assert.Contains("text CanvasSTD/TutorialNBack/Page5/HungarianExtra \"\"", player.Ok("screen"));
+            }
+        }
 
         static string NewUserFolder()
         {

@@ -4,11 +4,11 @@ using UnityEngine;
 namespace Player.Scenes
 {
     /// <summary>
-    /// DSSGame (with the LineRenderer its RenderLines draws with) and what it reads: the camera, the
-    /// start marker, the button row, the caption (the code key, its digits on refCaptionBg), refUI with
-    /// the Animation it plays at the end and a Marker where the item to code stops, the PerfTracker and
-    /// the disc node prefab that DSSGame and its pools instantiate. Nodes are named by the code: digits
-    /// (the chain) or symbol codes (caption, buttons, solved items).
+    /// DSSGame (with the LineRenderer its RenderLines draws with) and what it reads: the camera,
+    /// refStart (where the item to code stops; DSSGame hides it, so refUI/Marker shows the spot), the
+    /// button row, the caption (the key's symbols; its digits are on refCaptionBg), refUI with the
+    /// Animation played at the end, the PerfTracker, and the disc node prefab. Nodes are named by the
+    /// code: digits in the chain, symbol codes in the caption, the buttons and the solved items.
     /// </summary>
     public static class DSST
     {

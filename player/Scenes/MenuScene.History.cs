@@ -37,6 +37,7 @@ namespace Player.Scenes
             Transform dates = Ui.Object(lineGraph, "Dates").transform;
             GameObject lineNoData = Ui.Object(lineGraph, "NoData");
             lineNoData.AddComponent<Animator>();
+            lineNoData.SetActive(false);
             reports.notEnoughDataText = Ui.Text(lineNoData.transform, "Text", "");
 
             SnapshotGraphController snapshot = Ui.Object(snapshotCamera.transform, "SnapshotGraph", "Graphs").AddComponent<SnapshotGraphController>();

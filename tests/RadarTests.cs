@@ -1,0 +1,366 @@
+// Tests: the research-platform variant (RadarMenu): login by QR code or by server and token, begin test, a session and its submission, against the server replacement on 127.0.0.1.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class RadarTests
+    {
+        /// <summary>The server replacement on a free port, keeping its state in a temporary folder.</summary>
+        sealed class RadarServer : IDisposable
+        {
+            public readonly string Url, Dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+            readonly int port;
+            Process process;
+
+            public RadarServer()
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                Url = "http://127.0.0.1:" + port + "/";
+                Start();
+            }
+
+            public void Start()
+            {
+                string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
+                process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --data \"" + Dir + "\"")
+                {
+                    UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+                });
+                process.ErrorDataReceived += (s, e) => { };
+                process.BeginErrorReadLine();
+                Assert.Equal("listening " + Url, process.StandardOutput.ReadLine());
+            }
+
+            public void Stop()
+            {
+                process.StandardInput.WriteLine("quit");
+                process.WaitForExit();
+                process.Dispose();
+                process = null;
+            }
+
+            /// <summary>A new subject of project P: its id and meta-token.</summary>
+            public string[] Subject()
+            {
+                process.StandardInput.WriteLine("subject P");
+                string id = process.StandardOutput.ReadLine().Split(' ')[1];
+                string line;
+                while (!(line = process.StandardOutput.ReadLine()).StartsWith("login "))
+                    ;
+                return new[] { id, line.Split(' ')[4] };
+            }
+
+            public string MetaTokenUrl(string token) => Url + "managementportal/api/meta-token/" + token;
+
+            public JArray Records() => JArray.Parse(new WebClient().DownloadString(Url + "records"));
+
+            public void Dispose()
+            {
+                if (process != null)
+                    Stop();
+                Directory.Delete(Dir, true);
+            }
+        }
+
+        /// <summary>The English text of a Strings key, as the player prints it.</summary>
+        static string S(string key) =>
+            File.ReadLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Strings.txt"))
+                .First(l => l.StartsWith("English_" + key + "\t")).Split('\t')[1];
+
+        static string NewFolder(object prefs = null)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            if (prefs != null)
+                File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), JObject.FromObject(prefs).ToString());
+            return data;
+        }
+
+        static PlayerSession Research(string data) => new PlayerSession("--variant", "research", "--data", data);
+
+        static JObject Prefs(string data) => JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+
+        /// <summary>A new user's first start: English, then the terms accepted.</summary>
+        static void FirstStart(PlayerSession player)
+        {
+            player.Ok("click LanguageSelectScreen/English");
+            player.Ok("click FirstLaunchTandCScreen/Button");
+        }
+
+        static void Scan(PlayerSession player, string code)
+        {
+            player.Ok("scan " + code);
+            player.Ok("click StartScanButton");
+            player.Ok("wait 0.5");
+        }
+
+        static string Scene(PlayerSession player) => player.Ok("screen")[0];
+
+        static void WaitFor(PlayerSession player, string scene)
+        {
+            for (int i = 0; i < 300 && Scene(player) != "scene " + scene; i++)
+                player.Ok("wait 1");
+            Assert.Equal("scene " + scene, Scene(player));
+        }
+
+        static readonly string[] Answers = { "Answer1", "Answer3", "Answer0", "Answer4", "Answer2" };
+
+        /// <summary>
+        /// From the begin test screen: the questionnaire, then each game through its instructions;
+        /// CRT, NBack and DSST run out their time, TMT is dragged node to node. Ends on the end
+        /// screen (stage 5).
+        /// </summary>
+        static void PlaySession(PlayerSession player)
+        {
+            player.Ok("click BeginTestButton");
+            WaitFor(player, "Questionnaire");
+            player.Ok("click IntroButton");
+            foreach (string answer in Answers)
+                player.Ok("click " + answer);
+            player.Ok("click OutroButton");
+            foreach (string game in new[] { "CRT", "NBack", "DSST", "TMT" })
+            {
+                WaitFor(player, "InstructionsScene");
+                player.Ok("click InstructionsButton");
+                while (Scene(player) == "scene InstructionsScene")
+                    player.Ok("click NextButton");
+                Assert.Equal("scene " + game, Scene(player));
+            }
+            string[] nodes = null, previous;
+            do
+            {
+                previous = nodes;
+                player.Ok("wait 0.5");
+                nodes = player.Ok("screen").Where(l => l.StartsWith("object NodeSequence/")).ToArray();
+            }
+            while (nodes.Length != 18 || previous == null || !nodes.SequenceEqual(previous));
+            player.Ok("drag " + string.Join(" ", nodes.Select(l => l.Split(' ')[1])));
+            WaitFor(player, "InterGameScene");
+            player.Ok("wait 1");
+        }
+
+        [Fact]
+        public void FirstStartShowsLanguageThenTheResearchTermsThenQRLogin()
+        {
+            using (var player = new PlayerSession("--variant", "research"))
+            {
+                Assert.Contains(player.Ok("screen"), l => l.StartsWith("button MenuCanvas/LanguageSelectScreen/English "));
+                player.Ok("click LanguageSelectScreen/English");
+                Assert.Contains("text MenuCanvas/FirstLaunchTandCScreen/Terms \"" + S("RADARTerms") + "\"", player.Ok("screen"));
+                player.Ok("click FirstLaunchTandCScreen/Button");
+                Assert.Contains("button MenuCanvas/RadarQRLoginScreen/StartScanButton \"" + S("RADARStartScan") + "\"", player.Ok("screen"));
+                JObject prefs = Prefs(player.DataPath);
+                Assert.Equal(1, (int)prefs["AcceptedT&Cs"]);
+                Assert.Equal(0, (int)prefs["SelectedUser"]);
+            }
+        }
+
+        [Fact]
+        public void QRLoginRegistersTheScannedCode()
+        {
+            using (var server = new RadarServer())
+            using (var player = new PlayerSession("--variant", "research"))
+            {
+                string[] subject = server.Subject();
+                FirstStart(player);
+                player.Ok("click TextLoginButton");
+                Assert.Contains("button MenuCanvas/RadarTextLoginScreen/LoginButton \"" + S("RADARStartLogin") + "\"", player.Ok("screen"));
+                player.Ok("click BackButton");
+
+                Scan(player, "not-a-code");
+                Assert.Contains("text MenuCanvas/RadarQRLoginScreen/Status \"" + S("RADARInvalidQRCode") + "\"", player.Ok("screen"));
+
+                Scan(player, server.MetaTokenUrl(subject[1]));
+                Assert.Contains("button MenuCanvas/RadarBeginTestScreen/BeginTestButton \"Begin\\nTest\"", player.Ok("screen"));
+                JObject prefs = Prefs(player.DataPath);
+                Assert.Equal(1, (int)prefs["RadarLoggedIn"]);
+                Assert.Equal(subject[0], (string)prefs["RADAR:SubID"]);
+                Assert.Equal("P", (string)prefs["RADAR:ProjectId"]);
+                Assert.Equal(server.Url, (string)prefs["RADAR:BaseURL"]);
+                Assert.NotEmpty((string)prefs["RADAR:SourceID"]);
+            }
+        }
+
+        [Fact]
+        public void TextLoginRegistersServerAndToken()
+        {
+            using (var server = new RadarServer())
+            using (var player = new PlayerSession("--variant", "research"))
+            {
+                string[] subject = server.Subject();
+                FirstStart(player);
+                player.Ok("click TextLoginButton");
+                player.Ok("type Token " + subject[1]);
+
+                // No server there: the request is retried for 10 seconds, then the connection message.
+                player.Ok("type Server http://127.0.0.1:1/");
+                player.Ok("click LoginButton");
+                player.Ok("wait 11");
+                Assert.Contains("text MenuCanvas/RadarTextLoginScreen/Status \"" + S("RADARCheckConnection") + "\"", player.Ok("screen"));
+
+                player.Ok("type Server " + server.Url);
+                player.Ok("click LoginButton");
+                player.Ok("wait 0.5");
+                Assert.Contains(player.Ok("screen"), l => l.StartsWith("button MenuCanvas/RadarBeginTestScreen/BeginTestButton "));
+                Assert.Equal(subject[0], (string)Prefs(player.DataPath)["RADAR:SubID"]);
+            }
+        }
+
+        [Fact]
+        public void BeginTestRefreshesTheTokenAndStartsTheSession()
+        {
+            using (var server = new RadarServer())
+            using (var player = new PlayerSession("--variant", "research"))
+            {
+                FirstStart(player);
+                Scan(player, server.MetaTokenUrl(server.Subject()[1]));
+                string token = (string)Prefs(player.DataPath)["RADAR:RefreshToken"];
+
+                server.Stop();
+                player.Ok("click BeginTestButton");
+                player.Ok("wait 0.5");
+                Assert.Contains("text MenuCanvas/RadarBeginTestScreen/ErrorMessageBox/Message \"" + S("RADARCannotConnectToServer") + "\"", player.Ok("screen"));
+                player.Ok("click GenericErrorButton");
+                Assert.DoesNotContain(player.Ok("screen"), l => l.Contains("ErrorMessageBox"));
+
+                server.Start();
+                player.Ok("click BeginTestButton");
+                player.Ok("wait 0.5");
+                Assert.Equal("scene InterGameScene", Scene(player));
+                Assert.NotEqual(token, (string)Prefs(player.DataPath)["RADAR:RefreshToken"]);
+            }
+        }
+
+        [Fact]
+        public void ASessionIsSubmittedAsFiveRecords()
+        {
+            using (var server = new RadarServer())
+            using (var player = new PlayerSession("--variant", "research"))
+            {
+                string[] subject = server.Subject();
+                FirstStart(player);
+                Scan(player, server.MetaTokenUrl(subject[1]));
+                PlaySession(player);
+                player.Ok("click EndButton");
+                player.Ok("wait 1");
+
+                List<string> screen = player.Ok("screen");
+                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Questionnaire \"" + S("RADARCompleted") + "\"", screen);
+                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARDataSubmitted") + " ✔\"", screen);
+                Assert.True(File.Exists(Path.Combine(player.DataPath, "0", "Sessions", " 0.thinc")));
+                JObject prefs = Prefs(player.DataPath);
+                Assert.Equal(1, (int)prefs["RadarSentSessionsCount"]);
+
+                JArray records = server.Records();
+                Assert.Equal(new[] { "thincit_pdq5", "thincit_code_breaker", "thincit_spotter", "thincit_trails", "thincit_symbol_check" },
+                    records.Select(r => (string)r["topic"]));
+                foreach (JToken record in records)
+                {
+                    Assert.Equal(subject[0], (string)record["key"]["userId"]);
+                    Assert.Equal((string)prefs["RADAR:SourceID"], (string)record["key"]["sourceId"]);
+                    Assert.Equal("P", (string)record["key"]["projectId"]["string"]);
+                }
+                Assert.Equal(new[] { "RARELY", "OFTEN", "NEVER", "VERYOFTEN", "SOMETIMES" },
+                    new[] { "One", "Two", "Three", "Four", "Five" }.Select(n => (string)records[0]["value"]["question" + n]));
+
+                player.Ok("click FinishButton");
+                Assert.Contains(player.Ok("screen"), l => l.StartsWith("text MenuCanvas/RadarBeginTestScreen/LastSubmission \"" + S("RADARLastResultsSubmittedAt") + " "));
+            }
+        }
+
+        /// <summary>
+        /// One subject on three devices: a JSON code with a refresh token goes to the configured
+        /// server, and its source already registered (409) is reused; the first device's refresh
+        /// token, rotated by that, is refused (401) and its OK wipes the data; the used meta-token
+        /// answers 410.
+        /// </summary>
+        [Fact]
+        public void RegistrationRules409And401And410()
+        {
+            using (var server = new RadarServer())
+            {
+                string[] subject = server.Subject();
+                string first = NewFolder(), second = NewFolder(new Dictionary<string, string> { { "RadarServerURL", server.Url } });
+                try
+                {
+                    using (var player = Research(first))
+                    {
+                        FirstStart(player);
+                        Scan(player, server.MetaTokenUrl(subject[1]));
+                    }
+                    JObject prefs = Prefs(first);
+
+                    using (var player = Research(second))
+                    {
+                        FirstStart(player);
+                        Scan(player, "{\"refreshToken\":\"" + prefs["RADAR:RefreshToken"] + "\"}");
+                        Assert.Contains("text MenuCanvas/RadarBeginTestScreen/LastSubmission \"" + S("RADARReRegistered") + "\"", player.Ok("screen"));
+                        Assert.Equal((string)prefs["RADAR:SourceID"], (string)Prefs(second)["RADAR:SourceID"]);
+                        Assert.Equal("", (string)Prefs(second)["RADAR:BaseURL"]);
+                    }
+
+                    using (var player = Research(first))
+                    {
+                        player.Ok("click LanguageSelectScreen/English");
+                        player.Ok("click BeginTestButton");
+                        player.Ok("wait 0.5");
+                        Assert.Contains("text MenuCanvas/RadarBeginTestScreen/ErrorMessageBox/Message \"" + S("RADARResultsNotSubmittedQR") + "\"", player.Ok("screen"));
+                        player.Ok("click RefreshErrorButton");
+                        player.Ok("wait 0.5");
+                        Assert.Contains(player.Ok("screen"), l => l.StartsWith("button MenuCanvas/RadarQRLoginScreen/StartScanButton "));
+                        Assert.Equal(new[] { "SelectedUser" }, Prefs(first).Properties().Select(p => p.Name));
+
+                        Scan(player, server.MetaTokenUrl(subject[1]));
+                        Assert.Contains("text MenuCanvas/RadarQRLoginScreen/Status \"" + S("RADARCode410") + "\"", player.Ok("screen"));
+                    }
+                }
+                finally
+                {
+                    Directory.Delete(first, true);
+                    Directory.Delete(second, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void RetryResendsOnlyTheFailedParts()
+        {
+            using (var server = new RadarServer())
+            using (var player = new PlayerSession("--variant", "research"))
+            {
+                FirstStart(player);
+                Scan(player, server.MetaTokenUrl(server.Subject()[1]));
+                PlaySession(player);
+
+                // One topic goes out a frame: the server stops once the questionnaire's is kept.
+                player.Ok("click EndButton");
+                while (server.Records().Count == 0)
+                    player.Ok("wait 0.0166");
+                server.Stop();
+                player.Ok("wait 1");
+                List<string> screen = player.Ok("screen");
+                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARResultsNotSubmittedConnection") + "\"", screen);
+                JObject prefs = Prefs(player.DataPath);
+                Assert.Equal(new[] { 1, 0, 0, 0, 0 }, new[] { "qOK", "dsstOK", "crtOK", "tmtOK", "nbackOK" }.Select(k => (int)prefs[k]));
+
+                server.Start();
+                player.Ok("click RetryButton");
+                player.Ok("wait 1");
+                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARDataSubmitted") + " ✔\"", player.Ok("screen"));
+                Assert.Equal(new[] { "thincit_pdq5", "thincit_code_breaker", "thincit_spotter", "thincit_trails", "thincit_symbol_check" },
+                    server.Records().Select(r => (string)r["topic"]));
+            }
+        }
+    }
+}
