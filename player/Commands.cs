@@ -16,6 +16,8 @@ namespace Player
     {
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         readonly TextWriter output;
+        // The objects that add put a component on: screen shows their transform.
+        readonly HashSet<GameObject> added = new HashSet<GameObject>();
 
         public Commands(TextWriter output) { this.output = output; }
 
@@ -84,9 +86,11 @@ namespace Player
             LineRenderer line = go.GetComponent<LineRenderer>();
             TextMesh textMesh = go.GetComponent<TextMesh>();
             Collider collider = go.GetComponent<Collider>();
-            if (sprite != null || mesh != null || line != null || textMesh != null || collider != null)
+            if (sprite != null || mesh != null || line != null || textMesh != null || collider != null || added.Contains(go))
             {
                 var s = new StringBuilder("object " + path + " pos=" + Vec(t.position));
+                if (added.Contains(go))
+                    s.Append(" rot=" + Vec3(t.eulerAngles) + " scale=" + Vec3(t.localScale));
                 if (sprite != null && sprite.sprite != null)
                     s.Append(" sprite=" + sprite.sprite.name);
                 if (textMesh != null)
@@ -119,6 +123,8 @@ namespace Player
             "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(f => ((int)Math.Round(Mathf.Clamp01(f) * 255)).ToString("X2")));
 
         static string Vec(Vector3 v) => "(" + v.x.ToString("0.##", Inv) + ", " + v.y.ToString("0.##", Inv) + ")";
+
+        static string Vec3(Vector3 v) => "(" + v.x.ToString("0.##", Inv) + ", " + v.y.ToString("0.##", Inv) + ", " + v.z.ToString("0.##", Inv) + ")";
 
         static string Quote(string s) =>
             "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "").Replace("\n", "\\n") + "\"";
@@ -229,8 +235,11 @@ namespace Player
         // ---- add ----
 
         /// <summary>
-        /// The component is added to an inactive object, its fields set, then the object activated,
-        /// so that its Awake sees the values (as with a scene object).
+        /// add COMPONENT [PATH] [field=value …]: the component is put on a new object named after it, or
+        /// on the object at PATH, as a scene file's object: its fields set, then Awake, with the
+        /// references left unset filled as at scene load. A value is a number, text, enum name, x,y[,z],
+        /// an object's path (GameObject or component fields), an asset's name (a blank one) or a
+        /// comma-separated list of those.
         /// </summary>
         void Add(string rest)
         {
@@ -241,13 +250,10 @@ namespace Player
                 .FirstOrDefault(t => t.Name == words[0] && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
             if (type == null)
                 throw new CommandException("no MonoBehaviour " + words[0]);
+            GameObject target = words.Count > 1 && !words[1].Contains("=") ? Find(words[1]) : null;
 
-            var go = new GameObject(type.Name);
-            go.SetActive(false);
-            Component component = (Component)typeof(GameObject).GetMethods()
-                .First(m => m.Name == "AddComponent" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0)
-                .MakeGenericMethod(type).Invoke(go, null);
-            foreach (string assignment in words.Skip(1))
+            var values = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (string assignment in words.Skip(target != null ? 2 : 1))
             {
                 int eq = assignment.IndexOf('=');
                 if (eq <= 0)
@@ -256,9 +262,16 @@ namespace Player
                 FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (field == null)
                     throw new CommandException(type.Name + " has no field " + name);
-                field.SetValue(component, Parse(assignment.Substring(eq + 1), field.FieldType));
+                values.Add(new KeyValuePair<FieldInfo, object>(field, Parse(assignment.Substring(eq + 1), field.FieldType)));
             }
-            go.SetActive(true);
+            Component component = null;
+            Engine.AddToScene(() =>
+            {
+                component = (target ?? new GameObject(type.Name)).AddComponent(type);
+                foreach (KeyValuePair<FieldInfo, object> value in values)
+                    value.Key.SetValue(component, value.Value);
+            });
+            added.Add(component.gameObject);
             Engine.Step();
         }
 
@@ -269,6 +282,36 @@ namespace Player
             if (type == typeof(float)) return float.Parse(value, Inv);
             if (type == typeof(bool)) return bool.Parse(value);
             if (type.IsEnum) return Enum.Parse(type, value);
+            if (type == typeof(Vector3) || type == typeof(Vector2))
+            {
+                float[] f = value.Split(',').Select(s => float.Parse(s, Inv)).ToArray();
+                var v = new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0);
+                return type == typeof(Vector2) ? (object)(Vector2)v : v;
+            }
+            if (type == typeof(GameObject)) return Find(value);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                Component c = Find(value).GetComponent(type);
+                if (c == null)
+                    throw new CommandException(value + " has no " + type.Name);
+                return c;
+            }
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type) && type.GetConstructor(System.Type.EmptyTypes) != null)
+            {
+                var asset = (UnityEngine.Object)Activator.CreateInstance(type);
+                asset.name = value;
+                return asset;
+            }
+            System.Type element = type.IsArray ? type.GetElementType()
+                : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element != null)
+            {
+                string[] parts = value.Split(',');
+                Array array = Array.CreateInstance(element, parts.Length);
+                for (int i = 0; i < parts.Length; i++)
+                    array.SetValue(Parse(parts[i], element), i);
+                return type.IsArray ? array : Activator.CreateInstance(type, array);
+            }
             throw new CommandException("cannot set a field of type " + type.Name);
         }
 

@@ -138,6 +138,7 @@ public class InstructionsManager : MonoBehaviour {
     /// </summary>
     void DoPlatformSpecificCheck(GameObject screenObject) {
         if (AppManager.PlatformType == AppManager.PlatformTypes.Unknown
+            || AppManager.PlatformType == AppManager.PlatformTypes.Windows
             || AppManager.PlatformType == AppManager.PlatformTypes.OSX
             || AppManager.PlatformType == AppManager.PlatformTypes.WebGL) {
             List<RectTransform> children = new List<RectTransform>(screenObject.GetComponentsInChildren<RectTransform>(true));

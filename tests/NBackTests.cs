@@ -89,14 +89,6 @@ namespace Tests
             }
         }
 
-        static string NewUserFolder()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"SelectedUser\": 2 }");
-            return data;
-        }
-
         /// <summary>
         /// Six practice trials answered wrong, then forty recorded ones: right by key, wrong, right by
         /// tap, a timeout, the rest right. Only the recorded ones are stored, each as answered, and the
@@ -105,7 +97,10 @@ namespace Tests
         [Fact]
         public void OnlyRecordedTrialsAreStoredAsAnswered()
         {
-            string data = NewUserFolder();
+            // A returning user: SelectedUser is already set, which MasterStorage needs.
+            string data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{ \"SelectedUser\": 2 }");
             try
             {
                 string sequence;

@@ -203,6 +203,9 @@ namespace UnityEngine
                     CallAwake(mb);
         }
 
+        // Adds objects to the loaded scene as its scene file would (the player's add): build runs as a scene builder does.
+        public static void AddToScene(Action build) { RunBuilder(build); }
+
         internal static bool Deferring { get { return building > 0; } }
 
         // ---- lifecycle ----
