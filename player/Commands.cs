@@ -36,7 +36,7 @@ namespace Player
                 case "tap": Tap(rest); break;
                 case "drag": Drag(rest); break;
                 case "wait": Engine.Run(float.Parse(rest, Inv)); break;
-                case "scan": Engine.CameraQRCode = Unquote(rest); break;
+                case "scan": QrCamera.Show(Unquote(rest)); break;
                 case "add": Add(rest); break;
                 default: throw new CommandException("unknown command " + verb);
             }
@@ -237,7 +237,8 @@ namespace Player
         /// <summary>
         /// add COMPONENT [PATH] [field=value …]: the component is put on a new object named after it, or
         /// on the object at PATH, as a scene file's object: its fields set, then Awake, with the
-        /// references left unset filled as at scene load. A value is a number, text, enum name, x,y[,z],
+        /// references left unset filled as at scene load. A field of a struct field is named
+        /// field.inner. A value is a number, text, enum name, x,y[,z],
         /// an object's path (GameObject or component fields), an asset's name (a blank one) or a
         /// comma-separated list of those.
         /// </summary>
@@ -252,27 +253,45 @@ namespace Player
                 throw new CommandException("no MonoBehaviour " + words[0]);
             GameObject target = words.Count > 1 && !words[1].Contains("=") ? Find(words[1]) : null;
 
-            var values = new List<KeyValuePair<FieldInfo, object>>();
+            var values = new List<KeyValuePair<List<FieldInfo>, object>>();
             foreach (string assignment in words.Skip(target != null ? 2 : 1))
             {
                 int eq = assignment.IndexOf('=');
                 if (eq <= 0)
                     throw new CommandException("expected field=value: " + assignment);
-                string name = assignment.Substring(0, eq);
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field == null)
-                    throw new CommandException(type.Name + " has no field " + name);
-                values.Add(new KeyValuePair<FieldInfo, object>(field, Parse(assignment.Substring(eq + 1), field.FieldType)));
+                var path = new List<FieldInfo>();
+                System.Type owner = type;
+                foreach (string name in assignment.Substring(0, eq).Split('.'))
+                {
+                    FieldInfo field = owner.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (field == null)
+                        throw new CommandException(owner.Name + " has no field " + name);
+                    path.Add(field);
+                    owner = field.FieldType;
+                }
+                values.Add(new KeyValuePair<List<FieldInfo>, object>(path, Parse(assignment.Substring(eq + 1), owner)));
             }
             Component component = null;
             Engine.AddToScene(() =>
             {
                 component = (target ?? new GameObject(type.Name)).AddComponent(type);
-                foreach (KeyValuePair<FieldInfo, object> value in values)
-                    value.Key.SetValue(component, value.Value);
+                foreach (KeyValuePair<List<FieldInfo>, object> value in values)
+                    Set(component, value.Key, 0, value.Value);
             });
             added.Add(component.gameObject);
             Engine.Step();
+        }
+
+        // A struct field is read as a boxed copy, changed, and written back.
+        static void Set(object target, List<FieldInfo> path, int i, object value)
+        {
+            if (i < path.Count - 1)
+            {
+                object inner = path[i].GetValue(target);
+                Set(inner, path, i + 1, value);
+                value = inner;
+            }
+            path[i].SetValue(target, value);
         }
 
         static object Parse(string value, System.Type type)

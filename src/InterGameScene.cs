@@ -157,6 +157,8 @@ public class InterGameScene : MonoBehaviour
         }
 
         MasterStorage.Instance.SaveCompletedSession();
+        // The next session starts again at the questionnaire.
+        stage = 0;
         SceneManager.LoadScene(AppManager.Instance.menuScene);
     }
 

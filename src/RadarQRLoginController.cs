@@ -11,7 +11,7 @@ public class RadarQRLoginController : MonoBehaviour
     public GameObject waitingIndicator;
 
     private WebCamTexture cameraTexture;
-    private BarcodeReader barcodeReader = new BarcodeReader();
+    private BarcodeReaderGeneric barcodeReader = new BarcodeReaderGeneric();
 
     void Awake()
     {
@@ -42,7 +42,7 @@ public class RadarQRLoginController : MonoBehaviour
             return;
         }
 
-        Result result = barcodeReader.Decode(cameraTexture.GetPixels32(), cameraTexture.width, cameraTexture.height);
+        Result result = barcodeReader.Decode(LuminanceSource(cameraTexture));
         if (result == null)
         {
             return;
@@ -52,6 +52,29 @@ public class RadarQRLoginController : MonoBehaviour
         waitingIndicator.SetActive(true);
         statusText.text = AppManager.GetString(Strings.S.RADARRegistering);
         RadarRegistrationHandler.Register(result.Text, LoginSuccess, LoginFailed);
+    }
+
+    /// <summary>
+    /// The camera frame as RGB rows from the top, the order the reader expects; the engine's pixels
+    /// start at the bottom row.
+    /// </summary>
+    private static RGBLuminanceSource LuminanceSource(WebCamTexture texture)
+    {
+        Color32[] pixels = texture.GetPixels32();
+        int width = texture.width, height = texture.height;
+        byte[] rgb = new byte[pixels.Length * 3];
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                Color32 c = pixels[(height - 1 - y) * width + x];
+                int i = (y * width + x) * 3;
+                rgb[i] = c.r;
+                rgb[i + 1] = c.g;
+                rgb[i + 2] = c.b;
+            }
+        }
+        return new RGBLuminanceSource(rgb, width, height, RGBLuminanceSource.BitmapFormat.RGB24);
     }
 
     private void StopScan()

@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -12,13 +12,6 @@ namespace Tests
     {
         const string Menu = "MenuCanvasSTD/MainMenuScreen/";
         const string Settings = "MenuCanvasSTD/SettingsScreen/";
-
-        /// <summary>MainMenuController takes input 0.25 s (wall clock) after the menu shows; a frame then enables it.</summary>
-        static void MenuReady(PlayerSession player)
-        {
-            Thread.Sleep(300);
-            player.Ok("wait 0.05");
-        }
 
         /// <summary>English, the terms accepted, a new user on the settings screen.</summary>
         static void NewUser(PlayerSession player)

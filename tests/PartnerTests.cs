@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -36,15 +37,6 @@ namespace Tests
 
         static string[] Tests(string dir) =>
             File.ReadAllLines(Path.Combine(dir, "partner.jsonl")).Select(l => (string)JObject.Parse(l)["test"]).ToArray();
-
-        static string Scene(PlayerSession player) => player.Ok("screen")[0];
-
-        static void WaitFor(PlayerSession player, string scene)
-        {
-            for (int i = 0; i < 300 && Scene(player) != "scene " + scene; i++)
-                player.Ok("wait 1");
-            Assert.Equal("scene " + scene, Scene(player));
-        }
 
         /// <summary>
         /// From the intro: the questionnaire, then each game through its instructions; the games

@@ -119,5 +119,23 @@ namespace Tests
         }
 
         static string Quote(string s) => "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+
+        /// <summary>MainMenuController takes input 0.25 s (wall clock) after the menu shows; a frame then enables it.</summary>
+        public static void MenuReady(PlayerSession player)
+        {
+            System.Threading.Thread.Sleep(300);
+            player.Ok("wait 0.05");
+        }
+
+        /// <summary>The screen's first line: "scene " and the active scene's name.</summary>
+        public static string Scene(PlayerSession player) => player.Ok("screen")[0];
+
+        /// <summary>Waits (in game seconds, up to 300) until that scene is active.</summary>
+        public static void WaitFor(PlayerSession player, string scene)
+        {
+            for (int i = 0; i < 300 && Scene(player) != "scene " + scene; i++)
+                player.Ok("wait 1");
+            Xunit.Assert.Equal("scene " + scene, Scene(player));
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace Tests
     public class RadarTests
     {
         /// <summary>The server replacement on a free port, keeping its state in a temporary folder.</summary>
-        sealed class RadarServer : IDisposable
+        internal sealed class RadarServer : IDisposable
         {
             public readonly string Url, Dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
             readonly int port;

@@ -27,7 +27,7 @@ namespace Player.Scenes
             s.tText = Icon(s.gameInfoPanel, "TMT", out s.t);
 
             s.submissionEnd = Ui.Text(screen, "SubmissionEnd", "");
-            s.endButton = Ui.Button(screen, "EndButton", "", s.End);
+            s.endButton = Ui.Button(screen, "EndButton", "End Test", s.End);
             s.endButtonText = s.endButton.GetComponentInChildren<Text>();
             s.resendingIndicator = Ui.Text(screen, "ResendingIndicator", "Resending").gameObject;
         }

@@ -546,7 +546,7 @@ namespace UnityEngine
             Input.pendingTouch = null;
         }
 
-        /// <summary>The text of the QR code held up to the camera (null: none); WebCamTexture frames show it.</summary>
-        public static string CameraQRCode;
+        /// <summary>The picture held up to the camera, WebCamTexture.Size square, bottom row first (null: none).</summary>
+        public static Color32[] CameraFrame;
     }
 }

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine's WebCamTexture: one camera whose frame shows Engine.CameraQRCode, its UTF-8 bytes in the red channel of the first pixels.
-using System.Text;
-
+// Stand-in for the Unity engine's WebCamTexture: one camera whose frames show Engine.CameraFrame (what is held up to it).
 namespace UnityEngine
 {
     public struct WebCamDevice
@@ -10,7 +8,9 @@ namespace UnityEngine
 
     public sealed class WebCamTexture : Texture
     {
-        public WebCamTexture() : base(64, 64) { }
+        public const int Size = 256;
+
+        public WebCamTexture() : base(Size, Size) { }
 
         public static WebCamDevice[] devices { get { return new WebCamDevice[1]; } }
 
@@ -20,12 +20,12 @@ namespace UnityEngine
 
         public void Stop() { isPlaying = false; }
 
+        // Row 0 is the bottom row, as in the engine.
         public Color32[] GetPixels32()
         {
-            var frame = new Color32[width * height];
-            byte[] code = Encoding.UTF8.GetBytes(isPlaying ? Engine.CameraQRCode ?? "" : "");
-            for (int i = 0; i < code.Length && i < frame.Length; i++)
-                frame[i].r = code[i];
+            Color32[] frame = new Color32[Size * Size];
+            if (isPlaying && Engine.CameraFrame != null)
+                Engine.CameraFrame.CopyTo(frame, 0);
             return frame;
         }
     }

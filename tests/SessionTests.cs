@@ -1,0 +1,153 @@
+// Tests: a full test session in the clinic variant, and the storage rules it rests on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Tests.PlayerSession;
+
+namespace Tests
+{
+    public class SessionTests
+    {
+        /// <summary>
+        /// A user with details begins a test: each game opens on its splash without a quit button,
+        /// goes through its tutorial, is played (CRT by the arrow keys as the arrows show, NBack by
+        /// A alone, DSST by the keys A to H in turn, TMT dragged node to node) and shows its results;
+        /// OK after TMT saves the session and brings back the main menu.
+        /// </summary>
+        [Fact]
+        public void AClinicSessionPlaysTheFourGamesAndIsSaved()
+        {
+            using (var player = new PlayerSession())
+            {
+                foreach (string command in new[] { "click English", "click AcceptBtn", "click AddUserBtn", "type Age 42", "click SaveBtn" })
+                    player.Ok(command);
+                MenuReady(player);
+                player.Ok("click BeginTestBtn");
+
+                foreach (var (game, title) in new[] { ("CRT", "Spotter"), ("NBack", "Symbol Check"), ("DSST", "Code Breaker"), ("TMT", "Trails") })
+                {
+                    List<string> splash = player.Ok("screen");
+                    Assert.Contains("text CanvasSTD/Splash" + game + "/GameName \"" + title + "\"", splash);
+                    Assert.DoesNotContain(splash, l => l.Contains("QuitButton"));
+                    player.Ok("click Splash" + game + "/InstructionsButton");
+                    while (Scene(player) == "scene InstructionsScene")
+                        player.Ok("click Tutorial" + game + (game == "DSST" ? "/Page1/NextStepButton" : "/NextButton"));
+                    Assert.Equal("scene " + game, Scene(player));
+
+                    List<string> screen;
+                    if (game == "TMT")
+                    {
+                        player.Ok("wait 2");
+                        player.Ok("drag " + string.Join(" ", player.Ok("screen").Where(l => l.StartsWith("object NodeSequence/")).Select(l => l.Split(' ')[1])));
+                    }
+                    else
+                        for (int i = 0; (screen = player.Ok("screen"))[0] == "scene " + game; i++)
+                        {
+                            if (game != "CRT")
+                                player.Ok("key " + (game == "NBack" ? "A" : "ASDFGH"[i % 6].ToString()));
+                            else if (screen.Any(l => l.StartsWith("object CRTGame/Pointing")))
+                            {
+                                player.Ok("wait 0.2");    // within 0.1 s of the arrow a press is an anticipation
+                                player.Ok(screen.Any(l => l.StartsWith("object CRTGame/PointingLeft ")) ? "key LeftArrow" : "key RightArrow");
+                            }
+                            player.Ok("wait 0.5");
+                        }
+                    WaitFor(player, "Results");
+                    Assert.Contains("text CanvasSTD/GameTitle \"" + title + "\"", player.Ok("screen"));
+                    player.Ok("click OKButton");
+                }
+                Assert.Equal("scene MenuScene", Scene(player));
+
+                string user = Path.Combine(player.DataPath, "1");
+                Assert.False(File.Exists(Path.Combine(user, "currentSession.thinc")));
+                SessionStorage session = AbstractStorage.Load<SessionStorage>(Directory.GetFiles(Path.Combine(user, "Sessions")).Single());
+                Assert.Equal("0", session.SessionFileId);
+                Assert.True(session.TimeCompleted >= session.TimeStarted);
+
+                var crt = AbstractStorage.Load<CRTStorage>(Path.Combine(user, "CRT", "_session_0.thinc"));
+                Assert.Equal(40, crt.Trials.Count);
+                Assert.All(crt.Trials, t => Assert.Equal(new object[] { CRTStorage.ErrorId.None, AppManager.InputTypes.Keyboard }, new object[] { t.ErrorType, t.inputType }));
+                var nback = AbstractStorage.Load<NBackStorage>(Path.Combine(user, "NBACK", "_session_0.thinc"));
+                Assert.Equal(40, nback.Trials.Count);
+                Assert.All(nback.Trials, t => Assert.Equal("1", t.Response));
+                var dsst = AbstractStorage.Load<DSSTStorage>(Path.Combine(user, "DSST", "_session_0.thinc"));
+                Assert.True(dsst.StoredorrectResponses > 0 && dsst.StoredErrorCount > 0);
+                Assert.All(dsst.Trials.Take(dsst.StoredorrectResponses), t => Assert.Equal(AppManager.InputTypes.Keyboard, t.inputType));
+                var tmt = AbstractStorage.Load<TMTStorage>(Path.Combine(user, "TMT", "_session_0.thinc"));
+                Assert.Equal(17, tmt.Trials.Count);
+                Assert.All(tmt.Trials, t => Assert.Equal(0, t.LostContacts + t.WrongNodes));
+            }
+        }
+
+        static CRTStorage Crt(int year)
+        {
+            CRTStorage crt = DataStorageScript.CrateRandomCRT();
+            crt.TimeStarted = new DateTime(year, 1, 1);
+            return crt;
+        }
+
+        static int[] Years(IEnumerable<CRTStorage> games) => games.Select(g => g.TimeStarted.Year).ToArray();
+
+        /// <summary>
+        /// MasterStorage in this process: ad hoc games are numbered by the files in their folder
+        /// (session files too); a running session is kept as currentSession.thinc and Temp copies;
+        /// a completed one takes the count of session files as its id, its games that id, and a
+        /// clinic session without a questionnaire saves; all read back oldest first.
+        /// </summary>
+        [Fact]
+        public void SessionsAndAdHocGamesAreFiledByIdAndReadBackInOrder()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Engine.Reset(data);
+                PlayerPrefs.SetInt("SelectedUser", 1);
+                MasterStorage.NewInstance();
+                MasterStorage storage = MasterStorage.Instance;
+                string user = Path.Combine(data, "1");
+
+                storage.SaveAdHocGame(Crt(2001));
+                storage.SaveAdHocGame(Crt(2002));
+                for (int i = 0; i < 2; i++)
+                {
+                    storage.CreateNewSession();
+                    Assert.True(storage.HasPendingSession());
+                    storage.ActiveSession.CRT = Crt(2010 + i);
+                    storage.ActiveSession.NBack = DataStorageScript.CrateRandomNBACK();
+                    storage.SaveTemporarySession();
+                    Assert.True(File.Exists(Path.Combine(user, "Temp", "CRT")) && File.Exists(Path.Combine(user, "Temp", "NBack")));
+                    storage.ActiveSession.DSST = DataStorageScript.CrateRandomDSST();
+                    storage.ActiveSession.TMT = DataStorageScript.CrateRandomTMT();
+                    storage.SaveCompletedSession();
+                    Assert.Null(storage.ActiveSession);
+                    Assert.False(storage.HasPendingSession());
+                }
+                storage.SaveAdHocGame(Crt(2003));
+
+                Func<string, string[]> files = folder => Directory.GetFiles(Path.Combine(user, folder)).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+                Assert.Equal(new[] { " 0.thinc", " 1.thinc" }, files("Sessions"));
+                Assert.Equal(new[] { "_adhoc_0.thinc", "_adhoc_1.thinc", "_adhoc_4.thinc", "_session_0.thinc", "_session_1.thinc" }, files("CRT"));
+                Assert.Equal(new[] { "_session_0.thinc", "_session_1.thinc" }, files("TMT"));
+                Assert.Empty(files("QUESTIONAIRE"));
+
+                Assert.Equal(2, storage.GetTotalSessionsCount());
+                List<SessionStorage> sessions = storage.GetSessions(0, 2);
+                Assert.Equal(new[] { "0", "1" }, sessions.Select(s => s.SessionFileId));
+                Assert.Equal(new[] { 2010, 2011 }, Years(sessions.Select(s => s.CRT)));
+                Assert.All(sessions, s => Assert.True(s.NBack != null && s.DSST != null && s.TMT != null && s.Questionaire == null));
+                Assert.Equal(new[] { 2001, 2002, 2010, 2011, 2003 }, Years(storage.GetGameData<CRTStorage>(0, 5, MasterStorage.RetrievalId.Both)));
+                Assert.Equal(new[] { 2002, 2003 }, Years(storage.GetGameData<CRTStorage>(1, 2, MasterStorage.RetrievalId.Adhoc)));
+                Assert.Equal(new[] { 2010, 2011 }, Years(storage.GetGameData<CRTStorage>(0, 2, MasterStorage.RetrievalId.Session)));
+                Assert.Equal(new[] { 5, 3, 2 }, new[] { MasterStorage.RetrievalId.Both, MasterStorage.RetrievalId.Adhoc, MasterStorage.RetrievalId.Session }
+                    .Select(id => storage.GetGameDataCount<CRTStorage>(id)));
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+    }
+}
