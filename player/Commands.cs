@@ -90,7 +90,17 @@ namespace Player
             {
                 var s = new StringBuilder("object " + path + " pos=" + Vec(t.position));
                 if (added.Contains(go))
+                {
                     s.Append(" rot=" + Vec3(t.eulerAngles) + " scale=" + Vec3(t.localScale));
+                    // A script's texture on its material (DrawLine's mat.mainTexture): the pixels that differ from the first.
+                    foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                        foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                            if (f.GetValue(mb) is Material m && m.mainTexture is Texture2D tex)
+                            {
+                                Color32[] p = tex.GetPixels32();
+                                s.Append(" drawn=" + p.Count(c => c.r != p[0].r || c.g != p[0].g || c.b != p[0].b || c.a != p[0].a));
+                            }
+                }
                 if (sprite != null && sprite.sprite != null)
                     s.Append(" sprite=" + sprite.sprite.name);
                 if (textMesh != null)

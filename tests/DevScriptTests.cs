@@ -135,6 +135,20 @@ namespace Tests
             }
         }
 
+        /// <summary>DrawLine on the NBack scene's root canvas: a drag draws its line into the texture.</summary>
+        [Fact]
+        public void DrawLineDrawsTheDrag()
+        {
+            using (var player = new PlayerSession("--scene", "NBack"))
+            {
+                player.Ok("add DrawLine refDisplayTimer");
+                Assert.EndsWith(" drawn=0", Line(player, "object refDisplayTimer "));
+                player.Ok("drag InputArea Buttons/3");
+                // From (640, 468) straight down to (640, 144) on the 1280x720 screen.
+                Assert.EndsWith(" drawn=325", Line(player, "object refDisplayTimer "));
+            }
+        }
+
         /// <summary>The Radar testers against the server replacement, in the research variant's menu.</summary>
         [Fact]
         public void RadarTestersRegisterAndSubmit()

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -68,11 +69,13 @@ namespace Tests
             using (var player = new PlayerSession())
             {
                 // A new user: Korean, the terms, a new profile, then the TMT game button.
-                foreach (string command in new[] { "click LanguageSelectScreen/Korean", "click AcceptBtn", "click AddUserBtn", "click SaveBtn", "click GameButtons/TMT" })
-                {
-                    player.Ok(command);
-                    player.Ok("wait 1");
-                }
+                player.Ok("click Korean");
+                player.Ok("click AcceptBtn");
+                player.Ok("click AddUserBtn");
+                player.Ok("click SaveBtn");
+                Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
+                player.Ok("wait 0.05");
+                player.Ok("click GameButtons/TMT");
                 Assert.DoesNotContain(player.Ok("screen"), l => l.Contains("SplashTMT/PlayButton"));
                 player.Ok("click SplashTMT/InstructionsButton");
                 Assert.Contains("text CanvasSTD/TutorialTMT/Page1/Trail/B \"나\"", player.Ok("screen"));
@@ -83,7 +86,7 @@ namespace Tests
                 List<Node> nodes = Nodes(player.Ok("screen"));
                 Assert.Equal("가1나2다3라4마5바6사7아8자9", string.Concat(nodes.Select(n => n.Label)));
                 Play(player, nodes);
-                player.Ok("wait 4");
+                player.Ok("wait 10");    // the outro, then the results count up for 6 s
                 List<string> results = player.Ok("screen");
                 Assert.Contains("scene Results", results);
                 Assert.Contains("text CanvasSTD/Statistic1/Value \"2\"", results);
@@ -95,6 +98,7 @@ namespace Tests
                 Assert.Equal(2, tmt.Trials.Sum(t => t.LostContacts + t.WrongNodes));
                 Assert.All(tmt.Trials, t => Assert.Equal(AppManager.InputTypes.Mouse, t.inputType));
                 Assert.Equal("Korean", tmt.language);
+                Assert.Contains("text CanvasSTD/TotalScore \"Index " + tmt.CalculatedScore + "\"", results);
             }
         }
 

@@ -457,6 +457,7 @@ namespace UnityEngine
                     try { a(); }
                     catch (Exception e) { Debug.LogException(e); }
                 }
+                EventSystems.EventSystem.Process();
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                     if (mb.started && mb.UpdateMethod(false) != null && mb.enabled && Live(mb))
                         Messages.Call(mb, mb.UpdateMethod(false));
