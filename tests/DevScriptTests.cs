@@ -153,7 +153,7 @@ namespace Tests
         [Fact]
         public void RadarTestersRegisterAndSubmit()
         {
-            using (var server = new RadarTests.RadarServer())
+            using (var server = new ServerReplacement())
             {
                 string data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(data);

@@ -1,10 +1,7 @@
 // Tests: the partner variant's session and the submission of its results to the server replacement.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -16,33 +13,15 @@ namespace Tests
     {
         static readonly string[] Answers = { "Answer1", "Answer3", "Answer0", "Answer4", "Answer2" };
 
-        /// <summary>The server replacement on a port, keeping its records in dir.</summary>
-        static Process StartServer(int port, string dir)
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
-            var server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --data \"" + dir + "\"")
-            {
-                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
-            });
-            Assert.StartsWith("listening", server.StandardOutput.ReadLine());
-            return server;
-        }
-
-        static void Stop(Process server)
-        {
-            server.StandardInput.WriteLine("quit");
-            server.WaitForExit();
-            server.Dispose();
-        }
-
         static string[] Tests(string dir) =>
             File.ReadAllLines(Path.Combine(dir, "partner.jsonl")).Select(l => (string)JObject.Parse(l)["test"]).ToArray();
 
         /// <summary>
-        /// From the intro: the questionnaire, then each game through its instructions; the games
+        /// From the begin test button (the partner's intro, the research platform's begin test
+        /// screen): the questionnaire, then each game through its instructions; the games
         /// but TMT run out their time, TMT is dragged node to node. Ends on the stage 5 panel.
         /// </summary>
-        static void PlaySession(PlayerSession player)
+        internal static void PlaySession(PlayerSession player)
         {
             player.Ok("click BeginTestButton");
             WaitFor(player, "Questionnaire");
@@ -71,24 +50,13 @@ namespace Tests
             player.Ok("wait 1");
         }
 
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void ASessionSubmitsItsFiveTestsAndEnds()
         {
-            int port = FreePort();
-            string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-            Process server = StartServer(port, dir);
-            try
+            using (var server = new ServerReplacement())
             {
-                using (var player = new PlayerSession("--variant", "partner", "--partner-url", "http://127.0.0.1:" + port))
+                string dir = server.Dir;
+                using (var player = new PlayerSession("--variant", "partner", "--partner-url", server.Url.TrimEnd('/')))
                 {
                     PlaySession(player);
                     var screen = player.Ok("screen");
@@ -112,22 +80,16 @@ namespace Tests
                     Assert.Equal(5, Tests(dir).Length);
                 }
             }
-            finally
-            {
-                Stop(server);
-                Directory.Delete(dir, true);
-            }
         }
 
         [Fact]
         public void RetrySendsOnlyTheFailedTests()
         {
-            int port = FreePort();
-            string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-            Process server = null;
-            try
+            using (var server = new ServerReplacement())
             {
-                using (var player = new PlayerSession("--variant", "partner", "--partner-url", "http://127.0.0.1:" + port))
+                string dir = server.Dir;
+                server.Stop();
+                using (var player = new PlayerSession("--variant", "partner", "--partner-url", server.Url.TrimEnd('/')))
                 {
                     // No server: all five fail and the panel offers Retry.
                     PlaySession(player);
@@ -137,17 +99,16 @@ namespace Tests
 
                     // The retry sends the questionnaire, then the server stops: the CRT fails and
                     // the retry waits until its 20 seconds are over.
-                    server = StartServer(port, dir);
+                    server.Start();
                     player.Ok("click EndButton");
                     Assert.Contains("text Canvas/InterGameScreen/ResendingIndicator \"Resending\"", player.Ok("screen"));
-                    Stop(server);
-                    server = null;
+                    server.Stop();
                     player.Ok("wait 1");
                     Thread.Sleep(TimeSpan.FromSeconds(20));
                     player.Ok("wait 0.1");
                     Assert.Contains("button Canvas/InterGameScreen/EndButton \"Retry Submission\"", player.Ok("screen"));
 
-                    server = StartServer(port, dir);
+                    server.Start();
                     player.Ok("click EndButton");
                     player.Ok("wait 1");
                     Assert.Contains("button Canvas/InterGameScreen/EndButton \"End Test\"", player.Ok("screen"));
@@ -156,12 +117,6 @@ namespace Tests
                     player.Ok("click EndButton");
                     Assert.Equal("scene AndMeIntro", Scene(player));
                 }
-            }
-            finally
-            {
-                if (server != null)
-                    Stop(server);
-                Directory.Delete(dir, true);
             }
         }
     }

@@ -1,78 +1,16 @@
 // Tests: the research-platform variant (RadarMenu): login by QR code or by server and token, begin test, a session and its submission, against the server replacement on 127.0.0.1.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
     public class RadarTests
     {
-        /// <summary>The server replacement on a free port, keeping its state in a temporary folder.</summary>
-        internal sealed class RadarServer : IDisposable
-        {
-            public readonly string Url, Dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-            readonly int port;
-            Process process;
-
-            public RadarServer()
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                Url = "http://127.0.0.1:" + port + "/";
-                Start();
-            }
-
-            public void Start()
-            {
-                string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe");
-                process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --data \"" + Dir + "\"")
-                {
-                    UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-                });
-                process.ErrorDataReceived += (s, e) => { };
-                process.BeginErrorReadLine();
-                Assert.Equal("listening " + Url, process.StandardOutput.ReadLine());
-            }
-
-            public void Stop()
-            {
-                process.StandardInput.WriteLine("quit");
-                process.WaitForExit();
-                process.Dispose();
-                process = null;
-            }
-
-            /// <summary>A new subject of project P: its id and meta-token.</summary>
-            public string[] Subject()
-            {
-                process.StandardInput.WriteLine("subject P");
-                string id = process.StandardOutput.ReadLine().Split(' ')[1];
-                string line;
-                while (!(line = process.StandardOutput.ReadLine()).StartsWith("login "))
-                    ;
-                return new[] { id, line.Split(' ')[4] };
-            }
-
-            public string MetaTokenUrl(string token) => Url + "managementportal/api/meta-token/" + token;
-
-            public JArray Records() => JArray.Parse(new WebClient().DownloadString(Url + "records"));
-
-            public void Dispose()
-            {
-                if (process != null)
-                    Stop();
-                Directory.Delete(Dir, true);
-            }
-        }
-
         /// <summary>The English text of a Strings key, as the player prints it.</summary>
         static string S(string key) =>
             File.ReadLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Strings.txt"))
@@ -105,51 +43,6 @@ namespace Tests
             player.Ok("wait 0.5");
         }
 
-        static string Scene(PlayerSession player) => player.Ok("screen")[0];
-
-        static void WaitFor(PlayerSession player, string scene)
-        {
-            for (int i = 0; i < 300 && Scene(player) != "scene " + scene; i++)
-                player.Ok("wait 1");
-            Assert.Equal("scene " + scene, Scene(player));
-        }
-
-        static readonly string[] Answers = { "Answer1", "Answer3", "Answer0", "Answer4", "Answer2" };
-
-        /// <summary>
-        /// From the begin test screen: the questionnaire, then each game through its instructions;
-        /// CRT, NBack and DSST run out their time, TMT is dragged node to node. Ends on the end
-        /// screen (stage 5).
-        /// </summary>
-        static void PlaySession(PlayerSession player)
-        {
-            player.Ok("click BeginTestButton");
-            WaitFor(player, "Questionnaire");
-            player.Ok("click IntroButton");
-            foreach (string answer in Answers)
-                player.Ok("click " + answer);
-            player.Ok("click OutroButton");
-            foreach (string game in new[] { "CRT", "NBack", "DSST", "TMT" })
-            {
-                WaitFor(player, "InstructionsScene");
-                player.Ok("click InstructionsButton");
-                while (Scene(player) == "scene InstructionsScene")
-                    player.Ok("click NextButton");
-                Assert.Equal("scene " + game, Scene(player));
-            }
-            string[] nodes = null, previous;
-            do
-            {
-                previous = nodes;
-                player.Ok("wait 0.5");
-                nodes = player.Ok("screen").Where(l => l.StartsWith("object NodeSequence/")).ToArray();
-            }
-            while (nodes.Length != 18 || previous == null || !nodes.SequenceEqual(previous));
-            player.Ok("drag " + string.Join(" ", nodes.Select(l => l.Split(' ')[1])));
-            WaitFor(player, "InterGameScene");
-            player.Ok("wait 1");
-        }
-
         [Fact]
         public void FirstStartShowsLanguageThenTheResearchTermsThenQRLogin()
         {
@@ -169,7 +62,7 @@ namespace Tests
         [Fact]
         public void QRLoginRegistersTheScannedCode()
         {
-            using (var server = new RadarServer())
+            using (var server = new ServerReplacement())
             using (var player = new PlayerSession("--variant", "research"))
             {
                 string[] subject = server.Subject();
@@ -195,7 +88,7 @@ namespace Tests
         [Fact]
         public void TextLoginRegistersServerAndToken()
         {
-            using (var server = new RadarServer())
+            using (var server = new ServerReplacement())
             using (var player = new PlayerSession("--variant", "research"))
             {
                 string[] subject = server.Subject();
@@ -220,7 +113,7 @@ namespace Tests
         [Fact]
         public void BeginTestRefreshesTheTokenAndStartsTheSession()
         {
-            using (var server = new RadarServer())
+            using (var server = new ServerReplacement())
             using (var player = new PlayerSession("--variant", "research"))
             {
                 FirstStart(player);
@@ -245,13 +138,13 @@ namespace Tests
         [Fact]
         public void ASessionIsSubmittedAsFiveRecords()
         {
-            using (var server = new RadarServer())
+            using (var server = new ServerReplacement())
             using (var player = new PlayerSession("--variant", "research"))
             {
                 string[] subject = server.Subject();
                 FirstStart(player);
                 Scan(player, server.MetaTokenUrl(subject[1]));
-                PlaySession(player);
+                PartnerTests.PlaySession(player);
                 player.Ok("click EndButton");
                 player.Ok("wait 1");
 
@@ -288,7 +181,7 @@ namespace Tests
         [Fact]
         public void RegistrationRules409And401And410()
         {
-            using (var server = new RadarServer())
+            using (var server = new ServerReplacement())
             {
                 string[] subject = server.Subject();
                 string first = NewFolder(), second = NewFolder(new Dictionary<string, string> { { "RadarServerURL", server.Url } });
@@ -336,12 +229,12 @@ namespace Tests
         [Fact]
         public void RetryResendsOnlyTheFailedParts()
         {
-            using (var server = new RadarServer())
+            using (var server = new ServerReplacement())
             using (var player = new PlayerSession("--variant", "research"))
             {
                 FirstStart(player);
                 Scan(player, server.MetaTokenUrl(server.Subject()[1]));
-                PlaySession(player);
+                PartnerTests.PlaySession(player);
 
                 // One topic goes out a frame: the server stops once the questionnaire's is kept.
                 player.Ok("click EndButton");
