@@ -298,6 +298,7 @@ public class ReportGenerator : MonoBehaviour
                 csv.Append("Session").Append(",");
                 csv.Append("Time Started").Append(",");
                 csv.Append("Time Completed").Append(",");
+                csv.AppendLine();
                 csv.Append(i).Append(",");
                 csv.Append(sessionStorages[i].TimeStarted).Append(",");
                 csv.Append(sessionStorages[i].TimeCompleted).Append(",");
@@ -468,10 +469,10 @@ public class ReportGenerator : MonoBehaviour
                 if (MasterStorage.Instance.GetGameDataCount<TMTStorage>(MasterStorage.RetrievalId.Both) > 0)
                 {
                     csv.AppendLine();
-                    csv.AppendLine();
                     List<TMTStorage> TMTstorages = MasterStorage.Instance.GetGameData<TMTStorage>(0, MasterStorage.Instance.GetGameDataCount<TMTStorage>(MasterStorage.RetrievalId.Both), MasterStorage.RetrievalId.Both);
                     for (int j = 0; j < TMTstorages.Count; j++)
                     {
+                        csv.AppendLine();
                         CSVAddTMT(csv, TMTstorages[j]);
 
                         if (TMTstorages[j].TimeStarted < firstDateTime)
@@ -492,10 +493,10 @@ public class ReportGenerator : MonoBehaviour
                 if (MasterStorage.Instance.GetGameDataCount<QuestionaireStorage>(MasterStorage.RetrievalId.Both) > 0)
                 {
                     csv.AppendLine();
-                    csv.AppendLine();
                     List<QuestionaireStorage> storages = MasterStorage.Instance.GetGameData<QuestionaireStorage>(0, MasterStorage.Instance.GetGameDataCount<QuestionaireStorage>(MasterStorage.RetrievalId.Both), MasterStorage.RetrievalId.Both);
                     for (int j = 0; j < storages.Count; j++)
                     {
+                        csv.AppendLine();
                         CSVAddQuestionnaire(csv, storages[j]);
 
                         if (storages[j].TimeStarted < firstDateTime)

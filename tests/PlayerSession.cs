@@ -27,7 +27,16 @@ namespace Tests
         readonly StringBuilder errors = new StringBuilder();
 
         /// <summary>Options as on the command line, e.g. "--variant", "research"; --data is a new temporary folder unless given.</summary>
-        public PlayerSession(params string[] options)
+        public PlayerSession(params string[] options) : this(false, options) { }
+
+        /// <summary>The player under xvfb-run, for the save dialog; Display and XAuthority reach that display (xdotool).</summary>
+        public static PlayerSession UnderXvfb(params string[] options) => new PlayerSession(true, options);
+
+        public string Display { get; }
+        public string XAuthority { get; }
+        readonly int playerUnderXvfb;    // the player's process id (the shell's, which exec keeps)
+
+        PlayerSession(bool xvfb, string[] options)
         {
             DataPath = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
@@ -42,7 +51,7 @@ namespace Tests
             foreach (string option in options)
                 args.Append(' ').Append(Quote(option));
 
-            var start = new ProcessStartInfo("mono", args.ToString())
+            var start = new ProcessStartInfo(xvfb ? "xvfb-run" : "mono", (xvfb ? "-a sh -c \"echo $DISPLAY $XAUTHORITY $$; exec mono \\\"$@\\\"\" sh " : "") + args)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -59,6 +68,16 @@ namespace Tests
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             input = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            if (xvfb)
+            {
+                string line;
+                if (!lines.TryTake(out line, Timeout))
+                    throw new Exception("xvfb-run did not start" + Errors());
+                string[] display = line.Split(' ');
+                Display = display[0];
+                XAuthority = display[1];
+                playerUnderXvfb = int.Parse(display[2]);
+            }
         }
 
         /// <summary>Sends one command and returns its reply, ending with "ok" or "error: …".</summary>
@@ -97,7 +116,13 @@ namespace Tests
             {
                 try { input.WriteLine("quit"); input.Close(); } catch (IOException) { }
                 if (!process.WaitForExit((int)Timeout.TotalMilliseconds))
-                    process.Kill();
+                {
+                    // Under xvfb-run, ending the player lets xvfb-run end its display and itself.
+                    if (playerUnderXvfb != 0)
+                        Process.GetProcessById(playerUnderXvfb).Kill();
+                    else
+                        process.Kill();
+                }
             }
             process.WaitForExit();
             ExitCode = process.ExitCode;
