@@ -110,16 +110,16 @@ public class AppManager : Singleton<AppManager>
     }
 
     /// <summary>
-    /// Starts a session. The session's stage is the game being played: the clinic menu begins with
-    /// CRT's instructions, the other variants with the inter-game screens and the questionnaire.
+    /// Starts a session with the questionnaire; the session's stage is the test being taken. The
+    /// clinic menu goes to it directly, the other variants through the inter-game screens.
     /// </summary>
     public void StartTest()
     {
         freePlay = false;
         interGameFlow = SceneManager.GetActiveScene().name != "MenuScene";
         MasterStorage.Instance.CreateNewSession();
-        MasterStorage.Instance.ActiveSession.stage = interGameFlow ? Games.Questionnaire : Games.CRT;
-        SceneManager.LoadScene(interGameFlow ? InterGameSceneName : "InstructionsScene");
+        MasterStorage.Instance.ActiveSession.stage = Games.Questionnaire;
+        SceneManager.LoadScene(interGameFlow ? InterGameSceneName : "Questionnaire");
     }
 
     public static void GamePerformanceData(PerformanceData data)
@@ -130,8 +130,8 @@ public class AppManager : Singleton<AppManager>
 
     /// <summary>
     /// Files a finished test: outside a session as an ad hoc record, in a session into the active
-    /// session, which is kept on disk after each test. Then the results screen, or the next
-    /// inter-game screen.
+    /// session, which is kept on disk after each test. Then the results screen (after the clinic's
+    /// questionnaire, the first game's instructions), or the next inter-game screen.
     /// </summary>
     public static void GameOver(AbstractStorage result)
     {
@@ -151,14 +151,16 @@ public class AppManager : Singleton<AppManager>
         else if (result is TMTStorage) session.TMT = (TMTStorage)result;
         else if (result is QuestionaireStorage) session.Questionaire = (QuestionaireStorage)result;
 
-        if (Instance.interGameFlow)
+        // After the results screen the clinic's Gamification moves the stage on from a game.
+        bool questionnaire = result is QuestionaireStorage;
+        if (Instance.interGameFlow || questionnaire)
         {
             if (session.stage == Games.Questionnaire) session.stage = Games.CRT;
             else if (session.stage < Games.TMT) session.stage++;
         }
         storage.SaveTemporarySession();
 
-        SceneManager.LoadScene(Instance.interGameFlow ? InterGameSceneName : ResultsScene);
+        SceneManager.LoadScene(Instance.interGameFlow ? InterGameSceneName : questionnaire ? "InstructionsScene" : ResultsScene);
     }
 
     public static bool HasUnsentRadarData

@@ -395,11 +395,7 @@ public class MasterStorage
         SaveCompletedGame(activeSession.CRT, activeSession);
         SaveCompletedGame(activeSession.DSST, activeSession);
         SaveCompletedGame(activeSession.NBack, activeSession);
-        // The clinic's sessions have no questionnaire.
-        if (activeSession.Questionaire != null)
-        {
-            SaveCompletedGame(activeSession.Questionaire, activeSession);
-        }
+        SaveCompletedGame(activeSession.Questionaire, activeSession);
         SaveCompletedGame(activeSession.TMT, activeSession);
 
         // Cleared before deleting the temp file; HasPendingSession then reports false.

@@ -12,7 +12,7 @@ namespace Tests
     public class SessionTests
     {
         /// <summary>
-        /// A user with details begins a test: each game opens on its splash without a quit button,
+        /// A user with details begins a test: the questionnaire, then each game opens on its splash without a quit button,
         /// goes through its tutorial, is played (CRT by the arrow keys as the arrows show, NBack by
         /// A alone, DSST by the keys A to H in turn, TMT dragged node to node) and shows its results;
         /// OK after TMT saves the session and brings back the main menu.
@@ -26,6 +26,9 @@ namespace Tests
                     player.Ok(command);
                 MenuReady(player);
                 player.Ok("click BeginTestBtn");
+                Assert.Equal("scene Questionnaire", Scene(player));
+                foreach (string button in new[] { "IntroButton", "Answer1", "Answer3", "Answer0", "Answer4", "Answer2", "OutroButton" })
+                    player.Ok("click CanvasSTD/" + button);
 
                 foreach (var (game, title) in new[] { ("CRT", "Spotter"), ("NBack", "Symbol Check"), ("DSST", "Code Breaker"), ("TMT", "Trails") })
                 {
@@ -67,6 +70,8 @@ namespace Tests
                 Assert.Equal("0", session.SessionFileId);
                 Assert.True(session.TimeCompleted >= session.TimeStarted);
 
+                var questionnaire = AbstractStorage.Load<QuestionaireStorage>(Path.Combine(user, "QUESTIONAIRE", "_session_0.thinc"));
+                Assert.Equal(new[] { 2, 4, 1, 5, 3 }, questionnaire.Trials.Select(t => (int)t.Id));
                 var crt = AbstractStorage.Load<CRTStorage>(Path.Combine(user, "CRT", "_session_0.thinc"));
                 Assert.Equal(40, crt.Trials.Count);
                 Assert.All(crt.Trials, t => Assert.Equal(new object[] { CRTStorage.ErrorId.None, AppManager.InputTypes.Keyboard }, new object[] { t.ErrorType, t.inputType }));
@@ -94,59 +99,64 @@ namespace Tests
         /// <summary>
         /// MasterStorage in this process: ad hoc games are numbered by the files in their folder
         /// (session files too); a running session is kept as currentSession.thinc and Temp copies;
-        /// a completed one takes the count of session files as its id, its games that id, and a
-        /// clinic session without a questionnaire saves; all read back oldest first.
+        /// a completed one takes the count of session files as its id, its games and its
+        /// questionnaire that id; all read back oldest first.
         /// </summary>
         [Fact]
         public void SessionsAndAdHocGamesAreFiledByIdAndReadBackInOrder()
         {
             string data = Path.Combine(Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N"));
-            try
+            // The engine stand-in is static: the tests that use it in this process take turns.
+            lock (typeof(Engine))
             {
-                Engine.Reset(data);
-                PlayerPrefs.SetInt("SelectedUser", 1);
-                MasterStorage.NewInstance();
-                MasterStorage storage = MasterStorage.Instance;
-                string user = Path.Combine(data, "1");
-
-                storage.SaveAdHocGame(Crt(2001));
-                storage.SaveAdHocGame(Crt(2002));
-                for (int i = 0; i < 2; i++)
+                try
                 {
-                    storage.CreateNewSession();
-                    Assert.True(storage.HasPendingSession());
-                    storage.ActiveSession.CRT = Crt(2010 + i);
-                    storage.ActiveSession.NBack = DataStorageScript.CrateRandomNBACK();
-                    storage.SaveTemporarySession();
-                    Assert.True(File.Exists(Path.Combine(user, "Temp", "CRT")) && File.Exists(Path.Combine(user, "Temp", "NBack")));
-                    storage.ActiveSession.DSST = DataStorageScript.CrateRandomDSST();
-                    storage.ActiveSession.TMT = DataStorageScript.CrateRandomTMT();
-                    storage.SaveCompletedSession();
-                    Assert.Null(storage.ActiveSession);
-                    Assert.False(storage.HasPendingSession());
+                    Engine.Reset(data);
+                    PlayerPrefs.SetInt("SelectedUser", 1);
+                    MasterStorage.NewInstance();
+                    MasterStorage storage = MasterStorage.Instance;
+                    string user = Path.Combine(data, "1");
+
+                    storage.SaveAdHocGame(Crt(2001));
+                    storage.SaveAdHocGame(Crt(2002));
+                    for (int i = 0; i < 2; i++)
+                    {
+                        storage.CreateNewSession();
+                        Assert.True(storage.HasPendingSession());
+                        storage.ActiveSession.CRT = Crt(2010 + i);
+                        storage.ActiveSession.Questionaire = DataStorageScript.CrateRandomQuestionaire();
+                        storage.ActiveSession.NBack = DataStorageScript.CrateRandomNBACK();
+                        storage.SaveTemporarySession();
+                        Assert.True(File.Exists(Path.Combine(user, "Temp", "CRT")) && File.Exists(Path.Combine(user, "Temp", "NBack")));
+                        storage.ActiveSession.DSST = DataStorageScript.CrateRandomDSST();
+                        storage.ActiveSession.TMT = DataStorageScript.CrateRandomTMT();
+                        storage.SaveCompletedSession();
+                        Assert.Null(storage.ActiveSession);
+                        Assert.False(storage.HasPendingSession());
+                    }
+                    storage.SaveAdHocGame(Crt(2003));
+
+                    Func<string, string[]> files = folder => Directory.GetFiles(Path.Combine(user, folder)).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+                    Assert.Equal(new[] { " 0.thinc", " 1.thinc" }, files("Sessions"));
+                    Assert.Equal(new[] { "_adhoc_0.thinc", "_adhoc_1.thinc", "_adhoc_4.thinc", "_session_0.thinc", "_session_1.thinc" }, files("CRT"));
+                    Assert.Equal(new[] { "_session_0.thinc", "_session_1.thinc" }, files("TMT"));
+                    Assert.Equal(new[] { "_session_0.thinc", "_session_1.thinc" }, files("QUESTIONAIRE"));
+
+                    Assert.Equal(2, storage.GetTotalSessionsCount());
+                    List<SessionStorage> sessions = storage.GetSessions(0, 2);
+                    Assert.Equal(new[] { "0", "1" }, sessions.Select(s => s.SessionFileId));
+                    Assert.Equal(new[] { 2010, 2011 }, Years(sessions.Select(s => s.CRT)));
+                    Assert.All(sessions, s => Assert.True(s.Questionaire != null && s.NBack != null && s.DSST != null && s.TMT != null));
+                    Assert.Equal(new[] { 2001, 2002, 2010, 2011, 2003 }, Years(storage.GetGameData<CRTStorage>(0, 5, MasterStorage.RetrievalId.Both)));
+                    Assert.Equal(new[] { 2002, 2003 }, Years(storage.GetGameData<CRTStorage>(1, 2, MasterStorage.RetrievalId.Adhoc)));
+                    Assert.Equal(new[] { 2010, 2011 }, Years(storage.GetGameData<CRTStorage>(0, 2, MasterStorage.RetrievalId.Session)));
+                    Assert.Equal(new[] { 5, 3, 2 }, new[] { MasterStorage.RetrievalId.Both, MasterStorage.RetrievalId.Adhoc, MasterStorage.RetrievalId.Session }
+                        .Select(id => storage.GetGameDataCount<CRTStorage>(id)));
                 }
-                storage.SaveAdHocGame(Crt(2003));
-
-                Func<string, string[]> files = folder => Directory.GetFiles(Path.Combine(user, folder)).Select(Path.GetFileName).OrderBy(n => n).ToArray();
-                Assert.Equal(new[] { " 0.thinc", " 1.thinc" }, files("Sessions"));
-                Assert.Equal(new[] { "_adhoc_0.thinc", "_adhoc_1.thinc", "_adhoc_4.thinc", "_session_0.thinc", "_session_1.thinc" }, files("CRT"));
-                Assert.Equal(new[] { "_session_0.thinc", "_session_1.thinc" }, files("TMT"));
-                Assert.Empty(files("QUESTIONAIRE"));
-
-                Assert.Equal(2, storage.GetTotalSessionsCount());
-                List<SessionStorage> sessions = storage.GetSessions(0, 2);
-                Assert.Equal(new[] { "0", "1" }, sessions.Select(s => s.SessionFileId));
-                Assert.Equal(new[] { 2010, 2011 }, Years(sessions.Select(s => s.CRT)));
-                Assert.All(sessions, s => Assert.True(s.NBack != null && s.DSST != null && s.TMT != null && s.Questionaire == null));
-                Assert.Equal(new[] { 2001, 2002, 2010, 2011, 2003 }, Years(storage.GetGameData<CRTStorage>(0, 5, MasterStorage.RetrievalId.Both)));
-                Assert.Equal(new[] { 2002, 2003 }, Years(storage.GetGameData<CRTStorage>(1, 2, MasterStorage.RetrievalId.Adhoc)));
-                Assert.Equal(new[] { 2010, 2011 }, Years(storage.GetGameData<CRTStorage>(0, 2, MasterStorage.RetrievalId.Session)));
-                Assert.Equal(new[] { 5, 3, 2 }, new[] { MasterStorage.RetrievalId.Both, MasterStorage.RetrievalId.Adhoc, MasterStorage.RetrievalId.Session }
-                    .Select(id => storage.GetGameDataCount<CRTStorage>(id)));
-            }
-            finally
-            {
-                Directory.Delete(data, true);
+                finally
+                {
+                    Directory.Delete(data, true);
+                }
             }
         }
     }
