@@ -1,8 +1,8 @@
 // Tests: free play of the CRT (Spotter) game: instructions, tutorial, the game, the results, the saved result.
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -12,13 +12,7 @@ namespace Tests
         static PlayerSession StartCrt()
         {
             var player = new PlayerSession();
-            player.Ok("click English");
-            player.Ok("click AcceptBtn");
-            player.Ok("click AddUserBtn");
-            player.Ok("type Age 42");
-            player.Ok("click SaveBtn");
-            Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
-            player.Ok("wait 0.05");
+            NewUserOnMainMenu(player);
             player.Ok("click GameButtons/CRT");
             player.Ok("wait 0.05");
             return player;

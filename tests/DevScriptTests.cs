@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -14,13 +15,7 @@ namespace Tests
         static PlayerSession NewUser()
         {
             var player = new PlayerSession();
-            player.Ok("click English");
-            player.Ok("click AcceptBtn");
-            player.Ok("click AddUserBtn");
-            player.Ok("type Age 42");
-            player.Ok("click SaveBtn");
-            Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
-            player.Ok("wait 0.05");
+            NewUserOnMainMenu(player);
             return player;
         }
 

@@ -5,8 +5,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -43,12 +43,7 @@ namespace Tests
         {
             using (var player = new PlayerSession())
             {
-                player.Ok("click English");
-                player.Ok("click AcceptBtn");
-                player.Ok("click AddUserBtn");
-                player.Ok("click SaveBtn");
-                Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
-                player.Ok("wait 0.05");
+                NewUserOnMainMenu(player);
                 player.Ok("click GameButtons/DSST");
                 player.Ok("click SplashDSST/InstructionsButton");
                 for (int i = 0; i < 3; i++)

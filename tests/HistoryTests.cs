@@ -169,9 +169,7 @@ namespace Tests
         {
             using (var player = new PlayerSession())
             {
-                foreach (string command in new[] { "click English", "click AcceptBtn", "click AddUserBtn", "click SaveBtn" })
-                    player.Ok(command);
-                MenuReady(player);
+                NewUserOnMainMenu(player);
                 player.Ok("click UserBtn");
                 player.Ok("click " + History + "ExportReportBtn");
                 player.Ok("wait 1");

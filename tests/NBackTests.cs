@@ -3,8 +3,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -30,13 +30,7 @@ namespace Tests
         static PlayerSession StartTutorial(string language)
         {
             var player = new PlayerSession();
-            player.Ok("click " + language);
-            player.Ok("click AcceptBtn");
-            player.Ok("click AddUserBtn");
-            player.Ok("type Age 42");
-            player.Ok("click SaveBtn");
-            Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
-            player.Ok("wait 0.05");
+            NewUserOnMainMenu(player, language);
             player.Ok("click GameButtons/NBack");
             player.Ok("click SplashNBack/InstructionsButton");
             return player;

@@ -152,6 +152,14 @@ namespace Tests
             player.Ok("wait 0.05");
         }
 
+        /// <summary>A new user (user 1) on the main menu: the language, the terms accepted, a profile with an age saved.</summary>
+        public static void NewUserOnMainMenu(PlayerSession player, string language = "English")
+        {
+            foreach (string command in new[] { "click " + language, "click AcceptBtn", "click AddUserBtn", "type Age 42", "click SaveBtn" })
+                player.Ok(command);
+            MenuReady(player);
+        }
+
         /// <summary>The screen's first line: "scene " and the active scene's name.</summary>
         public static string Scene(PlayerSession player) => player.Ok("screen")[0];
 

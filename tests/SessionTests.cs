@@ -22,9 +22,7 @@ namespace Tests
         {
             using (var player = new PlayerSession())
             {
-                foreach (string command in new[] { "click English", "click AcceptBtn", "click AddUserBtn", "type Age 42", "click SaveBtn" })
-                    player.Ok(command);
-                MenuReady(player);
+                NewUserOnMainMenu(player);
                 player.Ok("click BeginTestBtn");
                 Assert.Equal("scene Questionnaire", Scene(player));
                 foreach (string button in new[] { "IntroButton", "Answer1", "Answer3", "Answer0", "Answer4", "Answer2", "OutroButton" })

@@ -5,8 +5,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static Tests.PlayerSession;
 
 namespace Tests
 {
@@ -69,12 +69,7 @@ namespace Tests
             using (var player = new PlayerSession())
             {
                 // A new user: Korean, the terms, a new profile, then the TMT game button.
-                player.Ok("click Korean");
-                player.Ok("click AcceptBtn");
-                player.Ok("click AddUserBtn");
-                player.Ok("click SaveBtn");
-                Thread.Sleep(300);    // the main menu takes input 0.25 s (wall clock) after it shows
-                player.Ok("wait 0.05");
+                NewUserOnMainMenu(player, "Korean");
                 player.Ok("click GameButtons/TMT");
                 Assert.DoesNotContain(player.Ok("screen"), l => l.Contains("SplashTMT/PlayButton"));
                 player.Ok("click SplashTMT/InstructionsButton");
