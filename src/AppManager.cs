@@ -39,8 +39,6 @@ public class AppManager : Singleton<AppManager>
     public static int playTransitionSound;
     public AudioClip transitionSound;
 
-    public static PerformanceData lastPerformanceData;
-
     private Strings strings;
 
     void Awake()
@@ -124,7 +122,6 @@ public class AppManager : Singleton<AppManager>
 
     public static void GamePerformanceData(PerformanceData data)
     {
-        lastPerformanceData = data;
         Debug.Log("Frame time average " + data.avgFrameUpdate + " max " + data.maxFrameUpdate + ", critical spikes " + data.GetCriticalSpikes());
     }
 
