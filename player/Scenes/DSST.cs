@@ -66,22 +66,11 @@ namespace Player.Scenes
         /// </summary>
         static GameObject DiscNode()
         {
-            GameObject node = Engine.CreatePrefab("DiscNode");
-            Animator animator = node.AddComponent<Animator>();
-            animator.SetDefaultState("USHER.USHER_IDLE");
-            animator.AddTransition("USHER_INTRO", "USHER.USHER_INTRO", 0.5f, "USHER.USHER_DONE");
-            animator.AddTransition("USHER_OUTRO", "USHER.USHER_OUTRO", 1f);
-            node.AddComponent<Rigidbody>();
-            node.AddComponent<SphereCollider>();
-            DiscNodeController c = node.AddComponent<DiscNodeController>();
-            node.AddComponent<TextMesh>();
-            c.refSymbol = Ui.Object(node.transform, "Symbol");
-            c.refSymbol.SetActive(false);
-            c.refDropShadow = Ui.Object(node.transform, "DropShadow");
-            c.refDropShadow.SetActive(false);
-            c.refOverlay = Ui.Object(node.transform, "Overlay");
-            c.refOverlay.SetActive(false);
-            return node;
+            DiscNodeController c = Ui.DiscNode("DiscNode", 1f);
+            c.gameObject.AddComponent<Rigidbody>();
+            c.gameObject.AddComponent<TextMesh>();
+            Ui.DiscParts(c);
+            return c.gameObject;
         }
     }
 }

@@ -46,25 +46,10 @@ namespace Player.Scenes
         /// </summary>
         static GameObject DiscNode()
         {
-            GameObject node = Engine.CreatePrefab("DiscNode");
-            Animator animator = node.AddComponent<Animator>();
-            animator.SetDefaultState("USHER.USHER_IDLE");
-            animator.AddTransition("USHER_INTRO", "USHER.USHER_INTRO", 0.5f, "USHER.USHER_DONE");
-            animator.AddTransition("USHER_DONE", "USHER.USHER_DONE");
-            animator.AddTransition("USHER_OUTRO", "USHER.USHER_OUTRO", 0.5f);
-            node.AddComponent<SphereCollider>();
-            DiscNodeController controller = node.AddComponent<DiscNodeController>();
-            controller.refDropShadow = Child(node, "DropShadow");
-            controller.refSymbol = Child(node, "Symbol");
-            controller.refOverlay = Child(node, "Overlay");
-            return node;
-        }
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = Ui.Object(parent.transform, name);
-            go.SetActive(false);
-            return go;
+            DiscNodeController c = Ui.DiscNode("DiscNode", 0.5f);
+            c.GetComponent<Animator>().AddTransition("USHER_DONE", "USHER.USHER_DONE");
+            Ui.DiscParts(c);
+            return c.gameObject;
         }
     }
 }

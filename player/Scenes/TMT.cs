@@ -44,15 +44,9 @@ namespace Player.Scenes
         /// <summary>A node: its label, a collider for the ray casts, and the animator with the usher states.</summary>
         static GameObject Node()
         {
-            GameObject node = Engine.CreatePrefab("Node");
-            Animator animator = node.AddComponent<Animator>();
-            animator.SetDefaultState("USHER.USHER_IDLE");
-            animator.AddTransition("USHER_INTRO", "USHER.USHER_INTRO", 0.5f, "USHER.USHER_DONE");
-            animator.AddTransition("USHER_OUTRO", "USHER.USHER_OUTRO", 0.5f);
-            node.AddComponent<SphereCollider>();
-            TextMesh label = node.AddComponent<TextMesh>();
-            node.AddComponent<DiscNodeController>().refTextMesh = label;
-            return node;
+            DiscNodeController c = Ui.DiscNode("Node", 0.5f);
+            c.refTextMesh = c.gameObject.AddComponent<TextMesh>();
+            return c.gameObject;
         }
 
         /// <summary>

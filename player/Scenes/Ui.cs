@@ -18,6 +18,32 @@ namespace Player.Scenes
             return go;
         }
 
+        /// <summary>
+        /// The games' node prefab: the animator's usher states that the intro and outro wait for, a
+        /// collider for the ray casts, and its DiscNodeController.
+        /// </summary>
+        public static DiscNodeController DiscNode(string name, float outroLength)
+        {
+            GameObject node = Engine.CreatePrefab(name);
+            Animator animator = node.AddComponent<Animator>();
+            animator.SetDefaultState("USHER.USHER_IDLE");
+            animator.AddTransition("USHER_INTRO", "USHER.USHER_INTRO", 0.5f, "USHER.USHER_DONE");
+            animator.AddTransition("USHER_OUTRO", "USHER.USHER_OUTRO", outroLength);
+            node.AddComponent<SphereCollider>();
+            return node.AddComponent<DiscNodeController>();
+        }
+
+        /// <summary>The symbol, drop shadow and overlay that a disc shows, hidden until it does.</summary>
+        public static void DiscParts(DiscNodeController disc)
+        {
+            disc.refSymbol = Object(disc.transform, "Symbol");
+            disc.refDropShadow = Object(disc.transform, "DropShadow");
+            disc.refOverlay = Object(disc.transform, "Overlay");
+            disc.refSymbol.SetActive(false);
+            disc.refDropShadow.SetActive(false);
+            disc.refOverlay.SetActive(false);
+        }
+
         public static T Add<T>(Transform parent, string name) where T : Component
         {
             return Object(parent, name).AddComponent<T>();
