@@ -60,8 +60,8 @@ namespace Player
 
             Engine.Log = new LogWriter(output);
             Engine.Reset(Path.GetFullPath(data));
-            if (partnerUrl != null)
-                PlayerPrefs.SetString(THINC.WebSubmission.ServerURLKey, partnerUrl);
+            if (partnerUrl != null || !PlayerPrefs.HasKey(THINC.WebSubmission.ServerURLKey))
+                PlayerPrefs.SetString(THINC.WebSubmission.ServerURLKey, partnerUrl ?? "http://127.0.0.1:8099");
             RegisterScenes();
             RunInitializeOnLoadMethods();
             Engine.LoadScene("AppEntry");

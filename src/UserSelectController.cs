@@ -39,6 +39,8 @@ public class UserSelectController : MonoBehaviour
         if (PlayerPrefs.GetInt("SelectedUser", -1) == userToDelete)
         {
             PlayerPrefs.DeleteKey("SelectedUser");
+            // No way back to the deleted user's main menu: this screen stays until a user is selected or added.
+            MenuManager.prevScreen = null;
         }
         Setup();
     }

@@ -15,7 +15,7 @@ namespace THINC
         /// PlayerPrefs key of the partner server's base URL; the default is used when none is stored.
         /// </summary>
         public static readonly string ServerURLKey = "PartnerURL";
-        public static readonly string defaultServerURL = "http://127.0.0.1:8099";
+        public static readonly string defaultServerURL = "https://partner-server.example";
 
         public void SubmitDataPDQ(DataSubmissionPDQ data, Action onSuccess, Action onFail)
         {

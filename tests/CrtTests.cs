@@ -1,4 +1,5 @@
 // Tests: free play of the CRT (Spotter) game: instructions, tutorial, the game, the results, the saved result.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -31,12 +32,16 @@ namespace Tests
             return null;
         }
 
-        static void Tutorial(PlayerSession player)
+        /// <summary>Through the tutorial's three pages to the game; returns the second page's screen.</summary>
+        static List<string> Tutorial(PlayerSession player)
         {
             player.Ok("click InstructionsButton");
-            for (int i = 0; i < 3; i++)
+            player.Ok("click TutorialCRT/NextButton");
+            List<string> rule = player.Ok("screen");
+            for (int i = 0; i < 2; i++)
                 player.Ok("click TutorialCRT/NextButton");
             player.Ok("wait 0.05");    // the game scene starts
+            return rule;
         }
 
         [Fact]
@@ -50,7 +55,8 @@ namespace Tests
                 Assert.Contains("text CanvasSTD/SplashCRT/GameName \"Spotter\"", splash);
                 Assert.Contains("button CanvasSTD/SplashCRT/InstructionsButton \"Tutorial\"", splash);
                 Assert.DoesNotContain(splash, l => l.Contains("PlayButton"));
-                Tutorial(player);
+                // The rule the game scores: the way the arrow points, on either side.
+                Assert.Contains("text CanvasSTD/TutorialCRT/Page2/CRT2KBM \"Press the arrow key for the way the arrow points, whichever side it appears on.\"", Tutorial(player));
                 Assert.Contains("scene CRT", player.Ok("screen"));
 
                 // 40 right answers, the fifth by a tap on the button: the game ends after the 40th.
@@ -68,6 +74,8 @@ namespace Tests
                 var stored = AbstractStorage.Load<CRTStorage>(Path.Combine(player.DataPath, "1", "CRT", "_adhoc_0.thinc"));
                 Assert.Equal(Enumerable.Range(1, 40), stored.Trials.Select(t => t.TrialNumber));
                 Assert.All(stored.Trials, t => Assert.Equal(CRTStorage.ErrorId.None, t.ErrorType));
+                // Answered by the way the arrow points, also where it showed on the other side.
+                Assert.Contains(stored.Trials, t => t.ImperativeSignal != t.ImperativeSignalPosition);
                 Assert.Equal(AppManager.InputTypes.Mouse, stored.Trials[4].inputType);
                 Assert.Equal(AppManager.InputTypes.Keyboard, stored.Trials[5].inputType);
                 Assert.Contains(results, l => l == "text CanvasSTD/TotalScore \"Index " + stored.CalculatedScore + "\"");

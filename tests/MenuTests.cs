@@ -113,13 +113,17 @@ namespace Tests
                 player.Ok("click SaveBtn");
                 MenuReady(player);
                 player.Ok("click SelectUserBtn");
-                player.Ok("click User1/DeleteBtn");
+                player.Ok("click User2/DeleteBtn");
                 Assert.Contains("text MenuCanvasSTD/UserSelectScreen/DeleteUserPopup/Text \"Delete this user and all their data? This cannot be undone.\"", player.Ok("screen"));
                 player.Ok("click DeleteUserPopup/DeleteBtn");
                 List<string> users = player.Ok("screen").Where(l => l.Contains("/Users/")).ToList();
-                Assert.Equal(new[] { "button MenuCanvasSTD/UserSelectScreen/Users/User2/SelectBtn \"User 2\"",
-                    "button MenuCanvasSTD/UserSelectScreen/Users/User2/DeleteBtn \"Delete User\"" }, users);
-                Assert.False(Directory.Exists(Path.Combine(player.DataPath, "1")));
+                Assert.Equal(new[] { "button MenuCanvasSTD/UserSelectScreen/Users/User1/SelectBtn \"P1\"",
+                    "button MenuCanvasSTD/UserSelectScreen/Users/User1/DeleteBtn \"Delete User\"" }, users);
+                Assert.False(Directory.Exists(Path.Combine(player.DataPath, "2")));
+                // The selected user is gone: Back has no main menu to go to, and quits.
+                player.Ok("key Escape");
+                Assert.ThrowsAny<Exception>(() => player.Send("screen"));
+                Assert.Equal(0, player.Quit());
             }
         }
 
