@@ -18,12 +18,30 @@ namespace Player
         readonly TextWriter output;
         // The objects that add put a component on: screen shows their transform.
         readonly HashSet<GameObject> added = new HashSet<GameObject>();
+        // The real time since the last command ended.
+        readonly System.Diagnostics.Stopwatch sinceLast = System.Diagnostics.Stopwatch.StartNew();
 
         public Commands(TextWriter output) { this.output = output; }
 
         static bool TouchPlatform => Engine.Platform == RuntimePlatform.Android || Engine.Platform == RuntimePlatform.IPhonePlayer;
 
         public void Run(string line)
+        {
+            // In an engine frames run all the time: a command reads and acts on the frame that the
+            // pause before it brought (one frame is enough; wait gives the fast game time).
+            if (sinceLast.Elapsed.TotalSeconds >= Engine.FrameTime)
+                Engine.Step();
+            try
+            {
+                Command(line);
+            }
+            finally
+            {
+                sinceLast.Restart();
+            }
+        }
+
+        void Command(string line)
         {
             string verb = FirstWord(line, out string rest);
             switch (verb)

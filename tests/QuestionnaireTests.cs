@@ -22,7 +22,8 @@ namespace Tests
                     player.Ok("click CanvasSTD/IntroButton");
                     foreach (int answer in new[] { 0, 2, 4, 1, 3 })
                         player.Ok("click CanvasSTD/Answer" + answer);
-                    player.Ok("click CanvasSTD/Answer0");    // after the fifth question: ignored
+                    // After the fifth question the answers are hidden: a click is refused.
+                    Assert.StartsWith("error: ", player.Send("click CanvasSTD/Answer0").Last());
                     player.Ok("click CanvasSTD/OutroButton");
                     Assert.Contains("scene Questionnaire", player.Ok("screen"));
                     Assert.Equal(0, player.Quit());

@@ -39,7 +39,7 @@ namespace Player.Scenes
             g.average = new AudioClip { name = "average" };
             g.better = new AudioClip { name = "better" };
             g.best = new AudioClip { name = "best" };
-            // tick, played at each change of a shown figure, is left silent: it would fill the log.
+            // tick, played at each change of a shown figure, is the engine's blank clip: each count-up logs it.
         }
 
         static bool registered;

@@ -13,10 +13,12 @@ namespace UnityEngine
             public string state;
             public float length;
             public string next;
+            public bool whenFalse;
         }
 
         internal List<Transition> table = new List<Transition>();
         internal Dictionary<string, float> lengths = new Dictionary<string, float>();
+        internal Dictionary<string, float> alphas = new Dictionary<string, float>();
         internal Dictionary<int, bool> bools = new Dictionary<int, bool>();
         internal Dictionary<int, int> ints = new Dictionary<int, int>();
         internal Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -29,12 +31,15 @@ namespace UnityEngine
 
         // ---- the table (host side) ----
 
-        // When parameter is set (trigger, bool true, integer nonzero) the state becomes `state`; with `next`, it moves on at normalizedTime 1.
-        public void AddTransition(string parameter, string state, float clipLength = 0, string next = null)
+        // When parameter is set (trigger, bool true, integer nonzero; with whenFalse, bool false) the state becomes `state`; with `next`, it moves on at normalizedTime 1.
+        public void AddTransition(string parameter, string state, float clipLength = 0, string next = null, bool whenFalse = false)
         {
-            table.Add(new Transition { parameter = StringToHash(parameter), state = state, length = clipLength, next = next });
+            table.Add(new Transition { parameter = StringToHash(parameter), state = state, length = clipLength, next = next, whenFalse = whenFalse });
             lengths[state] = clipLength;
         }
+
+        // The state's clip sets the object's CanvasGroup alpha, and interactable and blocksRaycasts while alpha > 0.
+        public void SetStateAlpha(string state, float alpha) { alphas[state] = alpha; }
 
         public void SetDefaultState(string state) { defaultState = state; }
 
@@ -45,6 +50,13 @@ namespace UnityEngine
             for (int hops = 0; s != null && hops < 16; hops++)
             {
                 state = s;
+                float alpha;
+                CanvasGroup group = GetComponent<CanvasGroup>();
+                if (alphas.TryGetValue(s, out alpha) && group != null)
+                {
+                    group.alpha = alpha;
+                    group.interactable = group.blocksRaycasts = alpha > 0;
+                }
                 float length;
                 lengths.TryGetValue(s, out length);
                 normalizedTime = length > 0 ? 0 : 1;
@@ -62,10 +74,10 @@ namespace UnityEngine
             return null;
         }
 
-        bool Fire(int parameter)
+        bool Fire(int parameter, bool value = true)
         {
             foreach (Transition t in table)
-                if (t.parameter == parameter)
+                if (t.parameter == parameter && t.whenFalse != value)
                 {
                     Enter(t.state);
                     return true;
@@ -119,8 +131,7 @@ namespace UnityEngine
         public void SetBool(int id, bool value)
         {
             bools[id] = value;
-            if (value)
-                Fire(id);
+            Fire(id, value);
         }
 
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
