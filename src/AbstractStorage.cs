@@ -147,20 +147,19 @@ public abstract class AbstractStorage
                 startIndex += sizeof(bool);
                 return (boolVal);
             case DataTypeId.Byte:
-                // Byte and SByte are written as two-byte shorts, but only the low byte is read;
-                // this matches on little-endian platforms.
+                // Byte and SByte are written as two-byte shorts; the value is the low byte (on
+                // little-endian platforms) and both bytes are consumed.
                 var byteVal = valueBytes[startIndex];
-                startIndex += sizeof(byte);
+                startIndex += sizeof(short);
                 return (byteVal);
             case DataTypeId.SByte:    //same as reading a byte
-                var sbyteVal = valueBytes[startIndex];
-                startIndex += sizeof(byte);
+                var sbyteVal = (sbyte)valueBytes[startIndex];
+                startIndex += sizeof(short);
                 return (sbyteVal);
             case DataTypeId.Char:
-                // Char is written as two UTF-16 bytes but read from the first byte only, so
-                // characters above 255 come back changed.
-                var charVal = (char)valueBytes[startIndex];
-                startIndex += sizeof(byte);
+                // Char is written as two UTF-16 bytes and read back from both.
+                var charVal = BitConverter.ToChar(valueBytes, startIndex);
+                startIndex += sizeof(char);
                 return (charVal);
             case DataTypeId.Double:
                 var doubleVal = BitConverter.ToDouble(valueBytes, startIndex);
@@ -332,9 +331,8 @@ public abstract class AbstractStorage
                 break;
             case DataTypeId.Array:
 
-                // The cast only succeeds for arrays of reference types; arrays of value types give
-                // null here.
-                var arrayObj = valueData as object[];
+                // Copied into an object[], so arrays of value types are boxed element by element.
+                var arrayObj = ((Array)valueData).Cast<object>().ToArray();
                 List<byte> arrayBytes = new List<byte>();
                 arrayBytes.AddRange(BitConverter.GetBytes(arrayObj.Length));
 
@@ -484,9 +482,8 @@ public abstract class AbstractStorage
             }
         }
 
-        // Only direct subclasses match; a class two levels below AbstractStorage falls through to
-        // GeneralObject and is dropped on save.
-        if (type == typeof(AbstractStorage) || type.BaseType == typeof(AbstractStorage))
+        // Any class derived from AbstractStorage, at whatever depth, is a nested record.
+        if (typeof(AbstractStorage).IsAssignableFrom(type))
         {
             return (DataTypeId.DataStorageObject);
         }

@@ -188,6 +188,7 @@ public class AndMeData : MonoBehaviour
         int totalCorrectLatency = 0;
         int timeOutCount = 0;
         int anticipationErrorCount = 0;
+        int incorrectResponseCount = 0;
         int keyboardInputCount = 0;
         int mouseInputCount = 0;
 
@@ -200,8 +201,7 @@ public class AndMeData : MonoBehaviour
                 totalCorrectLatency += trialData[i].LatencyInMilisecs;
             }
 
-            // Errors other than timeout and anticipation count toward neither tally, and the
-            // incorrect-response field is left at zero.
+            // A wrong button press counts as an incorrect response.
             if (trialData[i].ErrorType == CRTStorage.ErrorId.Timeout)
             {
                 timeOutCount++;
@@ -209,6 +209,10 @@ public class AndMeData : MonoBehaviour
             else if (trialData[i].ErrorType == CRTStorage.ErrorId.Anticipation)
             {
                 anticipationErrorCount++;
+            }
+            else if (trialData[i].ErrorType == CRTStorage.ErrorId.WrongButtonPress)
+            {
+                incorrectResponseCount++;
             }
 
             // Any input type other than keyboard counts as mouse, and a tie gives 1.
@@ -234,6 +238,7 @@ public class AndMeData : MonoBehaviour
         }
         submit.numberOfTimeouts = timeOutCount;
         submit.numberOfAnticipationErrors = anticipationErrorCount;
+        submit.numberOfIncorrectResponses = incorrectResponseCount;
         submit.dominantInputType = keyboardInputCount > mouseInputCount ? 0 : 1;
 
         return submit;

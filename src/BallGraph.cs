@@ -79,8 +79,10 @@ public class BallGraph : MonoBehaviour
     private void ResetBalls()
     {
         // Reset is immediate so a repeated Show restarts every ball from the same white,
-        // zero-height state.
+        // zero-height state: running moves stop, and the tint of an earlier fade goes.
         qImg.color = cImg.color = nImg.color = dImg.color = tImg.color = Color.white;
+        foreach (Image img in new[] { qImg, cImg, nImg, dImg, tImg }) img.CrossFadeColor(Color.white, 0f, true, false);
+        foreach (RectTransform ball in new[] { q, c, n, d, t }) ball.DOKill();
         q.localPosition = new Vector3(q.localPosition.x, 0, q.localPosition.z);
         c.localPosition = new Vector3(c.localPosition.x, 0, c.localPosition.z);
         n.localPosition = new Vector3(n.localPosition.x, 0, n.localPosition.z);

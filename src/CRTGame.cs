@@ -229,8 +229,11 @@ public class CRTGame : THINCGame {
     {
         isGameOver = true;
         // Records the trial in progress as a timeout; isGameOver is already set, so MoveToNext
-        // then ends the game.
-        ChoiceTimeOver(); // Yes, same :)
+        // then ends the game. Between trials none is in progress, and the game just ends.
+        if (trialState == TrialStates.WAITING_TO_START_TIMER)
+            MoveToNext();
+        else
+            ChoiceTimeOver(); // Yes, same :)
     }
 
     protected override void GameOver()

@@ -132,22 +132,24 @@ public class CRTStorage : AbstractStorage
         }
     }
     /// <summary>
-    /// Sums latencies of correct trials only but divides by all trials. For example, 2 correct
-    /// trials of 400 ms out of 4 give 200, not 400.
+    /// Mean latency of the correct trials. For example, 2 correct trials of 400 ms out of 4 give
+    /// 400. With no correct trials it returns 0.
     /// </summary>
     public float CalculatedAverageCorrectResponseTimeInMillisecs
     {
         get
         {
             float count = 0;
+            int correct = 0;
             for (int i = 0; i < Trials.Count; i++)
             {
                 if (Trials[i].ErrorType == ErrorId.None)
                 {
                     count += Trials[i].LatencyInMilisecs;
+                    correct++;
                 }
             }
-            return count / Trials.Count;
+            return correct == 0 ? 0 : count / correct;
         }
     }
     public float CalculatedAveragePrematurePresses
@@ -213,7 +215,7 @@ public class CRTStorage : AbstractStorage
         }
     }
     /// <summary>
-    /// Ten or more errors of any kind give -1 instead of a score.
+    /// Ten or more errors of any kind give -1 instead of a score; no correct trial at all gives 0.
     /// </summary>
     public int CalculatedScore
     {
@@ -227,7 +229,7 @@ public class CRTStorage : AbstractStorage
             {
                 // 577 ms average latency maps to 2000, and each millisecond faster adds 8. For
                 // example, 327 ms gives 4000 and 827 ms gives 0; results are clamped to 0..4000.
-                return UnityEngine.Mathf.Clamp((577- CalculatedAverageLatencyForCorrecResponsesInMillisecs)*8+2000,0, 4000);
+                return CalculatedCorrectResponses == 0 ? 0 : UnityEngine.Mathf.Clamp((577- CalculatedAverageLatencyForCorrecResponsesInMillisecs)*8+2000,0, 4000);
             }
         }
     }
@@ -272,7 +274,7 @@ public class CRTStorage : AbstractStorage
         }
     }
     /// <summary>
-    /// Only correct trials whose signal pointed left are averaged.
+    /// Only correct trials whose signal pointed left are averaged; with none it returns 0.
     /// </summary>
     public int CalculatedAverageLatencyForCorrecResponsesLeftInMillisecs
     {
@@ -288,11 +290,11 @@ public class CRTStorage : AbstractStorage
                     count += Trials[i].LatencyInMilisecs;
                 }
             }
-            return (int)(count / submittedAnswers);
+            return submittedAnswers == 0 ? 0 : (int)(count / submittedAnswers);
         }
     }
     /// <summary>
-    /// Only correct trials whose signal pointed right are averaged.
+    /// Only correct trials whose signal pointed right are averaged; with none it returns 0.
     /// </summary>
     public int CalculatedAverageLatencyForCorrecResponsesRightInMillisecs
     {
@@ -308,7 +310,7 @@ public class CRTStorage : AbstractStorage
                     count += Trials[i].LatencyInMilisecs;
                 }
             }
-            return (int)(count / submittedAnswers);
+            return submittedAnswers == 0 ? 0 : (int)(count / submittedAnswers);
         }
     }
     public int CalculatedCorrectResponses
@@ -414,9 +416,9 @@ public class CRTStorage : AbstractStorage
                 }
             }
 
-            // Keyboard wins only by strictly beating Mouse. Otherwise Mouse must strictly beat
-            // Touch, so equal Mouse and Touch counts, and an empty trial list, give Touch.
-            if (numberKeyboard > numberMouse)
+            // Keyboard wins only by strictly beating Mouse and Touch. Otherwise Mouse must strictly
+            // beat Touch, so equal Mouse and Touch counts, and an empty trial list, give Touch.
+            if (numberKeyboard > numberMouse && numberKeyboard > numberTouch)
             {
                 return (int)AppManager.InputTypes.Keyboard;
             }
@@ -524,11 +526,11 @@ public class CRTStorage : AbstractStorage
         List<CRTStorage> gameData = MasterStorage.Instance.GetGameData<CRTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int lowestLatency = int.MaxValue;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
-            if (gameData[i].StoredAverageLatencyForCorrecResponsesInMillisecs < lowestLatency)
+            if (gameData[i].StoredQuickestResponseInMillisecs < lowestLatency)
             {
-                lowestLatency = gameData[i].StoredAverageLatencyForCorrecResponsesInMillisecs;
+                lowestLatency = gameData[i].StoredQuickestResponseInMillisecs;
             }
         }
         return lowestLatency;
@@ -539,7 +541,7 @@ public class CRTStorage : AbstractStorage
         List<CRTStorage> gameData = MasterStorage.Instance.GetGameData<CRTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int highestCorrectTrials = 0;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredCorrectResponses > highestCorrectTrials)
             {
@@ -579,7 +581,7 @@ public class CRTStorage : AbstractStorage
         List<CRTStorage> gameData = MasterStorage.Instance.GetGameData<CRTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int leastPremature = int.MaxValue;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredAnticipations < leastPremature)
             {
@@ -594,11 +596,11 @@ public class CRTStorage : AbstractStorage
         List<CRTStorage> gameData = MasterStorage.Instance.GetGameData<CRTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int leastWrongAnswers = int.MaxValue;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
-            if (gameData[i].CalculatedCorrectResponses < leastWrongAnswers)
+            if (gameData[i].StoredWrongButtonPresses < leastWrongAnswers)
             {
-                leastWrongAnswers = gameData[i].StoredBestStreak;
+                leastWrongAnswers = gameData[i].StoredWrongButtonPresses;
             }
         }
         return leastWrongAnswers;
@@ -609,7 +611,7 @@ public class CRTStorage : AbstractStorage
         List<CRTStorage> gameData = MasterStorage.Instance.GetGameData<CRTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int lowestErrors = int.MaxValue;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredErrorCount < lowestErrors)
             {
@@ -648,7 +650,7 @@ public class CRTStorage : AbstractStorage
         List<CRTStorage> gameData = MasterStorage.Instance.GetGameData<CRTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int highestStreak = 0;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredBestStreak > highestStreak)
             {

@@ -173,7 +173,7 @@ public class TMTStorage : AbstractStorage  {
         List<TMTStorage> allData = MasterStorage.Instance.GetGameData<TMTStorage>(0, count, MasterStorage.RetrievalId.Both); // use count as the amount to return, we already get the right one above
 
         int longestStreakForAllGames = 0;
-        for (int i = 0; i < allData.Count - 1; i++) {
+        for (int i = 0; i < allData.Count; i++) {
             if (allData[i].StoredBestTreak > longestStreakForAllGames) {
                 longestStreakForAllGames = allData[i].StoredBestTreak;
             }
@@ -209,7 +209,7 @@ public class TMTStorage : AbstractStorage  {
 
         // Starts at int.MaxValue, so that value comes back when no session lowers it.
         int shortestCompletionForAllTimeMS = int.MaxValue;
-        for (int i = 0; i < allData.Count - 1; i++) {
+        for (int i = 0; i < allData.Count; i++) {
             int ms = (int)Math.Min(shortestCompletionForAllTimeMS, (allData[i].TimeCompleted - allData[i].TimeStarted).TotalMilliseconds);
             if (ms < shortestCompletionForAllTimeMS) {
                 shortestCompletionForAllTimeMS = ms;
@@ -224,7 +224,7 @@ public class TMTStorage : AbstractStorage  {
         List<TMTStorage> allData = MasterStorage.Instance.GetGameData<TMTStorage>(0, count, MasterStorage.RetrievalId.Both); // use count as the amount to return, we already get the right one above
 
         int leastAmountOfErrorsForAllGames = int.MaxValue;
-        for (int i = 0; i < allData.Count - 1; i++) {
+        for (int i = 0; i < allData.Count; i++) {
             leastAmountOfErrorsForAllGames = Mathf.Min(leastAmountOfErrorsForAllGames, allData[i].StoredErrorCount);
         }
 

@@ -75,7 +75,7 @@ public class DSSTStorage : AbstractStorage
         }
     }
     /// <summary>
-    /// Mean time of items with a positive time. With none, the division is 0 / 0 and gives NaN.
+    /// Mean time of items with a positive time. With none, 0 is returned.
     /// </summary>
     public float CalculatedAverageCorrectResponseTimeInMillisecs
     {
@@ -91,7 +91,7 @@ public class DSSTStorage : AbstractStorage
                     submittedAnswers++;
                 }
             }
-            return count / submittedAnswers;
+            return submittedAnswers == 0 ? 0 : count / submittedAnswers;
         }
     }
     public int CalculatedBestStreak
@@ -196,8 +196,8 @@ public class DSSTStorage : AbstractStorage
         }
     }
     /// <summary>
-    /// Ties resolve as in the other test: Keyboard must strictly beat Mouse, then Mouse must
-    /// strictly beat Touch, or Touch is returned.
+    /// Ties resolve as in the other test: Keyboard must strictly beat Mouse and Touch, then Mouse
+    /// must strictly beat Touch, or Touch is returned.
     /// </summary>
     public int CalculatedDominantInputType
     {
@@ -223,7 +223,7 @@ public class DSSTStorage : AbstractStorage
                 }
             }
 
-            if (numberKeyboard > numberMouse)
+            if (numberKeyboard > numberMouse && numberKeyboard > numberTouch)
             {
                 return (int)AppManager.InputTypes.Keyboard;
             }
@@ -273,7 +273,7 @@ public class DSSTStorage : AbstractStorage
         List<DSSTStorage> gameData = MasterStorage.Instance.GetGameData<DSSTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int lowestLatency = int.MaxValue;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredQuickestCorrectResponseTimeInMillisecs < lowestLatency)
             {
@@ -314,7 +314,7 @@ public class DSSTStorage : AbstractStorage
         List<DSSTStorage> gameData = MasterStorage.Instance.GetGameData<DSSTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int highestCorrectResponses = 0;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredorrectResponses > highestCorrectResponses)
             {
@@ -329,7 +329,7 @@ public class DSSTStorage : AbstractStorage
         List<DSSTStorage> gameData = MasterStorage.Instance.GetGameData<DSSTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int leastWrongAnswers = int.MaxValue;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredErrorCount < leastWrongAnswers)
             {
@@ -370,7 +370,7 @@ public class DSSTStorage : AbstractStorage
         List<DSSTStorage> gameData = MasterStorage.Instance.GetGameData<DSSTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int leastWrongAnswers = 0;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
             if (gameData[i].StoredErrorCount > leastWrongAnswers)
             {
@@ -400,11 +400,11 @@ public class DSSTStorage : AbstractStorage
         List<DSSTStorage> gameData = MasterStorage.Instance.GetGameData<DSSTStorage>(0, gameDataCount, MasterStorage.RetrievalId.Both);
 
         int highestStreak = 0;
-        for (int i = 0; i < gameData.Count - 1; i++)
+        for (int i = 0; i < gameData.Count; i++)
         {
-            highestStreak += gameData[i].StoredBestStreak;
+            highestStreak = Math.Max(highestStreak, gameData[i].StoredBestStreak);
         }
-        return (float)highestStreak / gameData.Count;
+        return highestStreak;
     }
     /// <summary>
     /// Extra, when given, is added as one more session. For example, streaks 10 and 20 plus extra

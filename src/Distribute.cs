@@ -24,9 +24,8 @@ public class Distribute : MonoBehaviour {
 		// inject actual values for numberOfNodes & width;
 		numberOfNodes = elements.Length;
 		xStart = - width / 2;
-		// With the default six elements the spacing is 5.15 / 5 = 1.03; one element divides by
-		// zero.
-		xSpacing = width / (numberOfNodes - 1 );
+		// With the default six elements the spacing is 5.15 / 5 = 1.03; one element has no spacing.
+		xSpacing = numberOfNodes > 1 ? width / (numberOfNodes - 1 ) : 0;
 
 		_transform = this.transform;
 
@@ -42,15 +41,14 @@ public class Distribute : MonoBehaviour {
 
 	private void Check () {
 
-		// The count is fixed at 6 while creation uses elements.Length, so any other length
-		// rebuilds every call.
-		if (_transform.childCount == 6) {
+		// Rebuilds only when the child count differs from the number of elements.
+		if (_transform.childCount == numberOfNodes) {
 			PositionChildren ();
 		} else {
 			// Destroys immediately because children made in edit mode must go at once, before the
-			// rebuild.
-			foreach ( Transform child in this.transform ) {
-				DestroyImmediate(child.gameObject);
+			// rebuild; from the last child, so none is skipped.
+			for (int i = _transform.childCount - 1; i >= 0; i--) {
+				DestroyImmediate(_transform.GetChild(i).gameObject);
 			}
 			
 			CreateChildren();

@@ -155,6 +155,13 @@ public class DrawLine2 : MonoBehaviour {
 
 	}
 
+	void OnDestroy ()
+	{
+		camRenderTexture.Release ();
+		undoRenderTexture.Release ();
+		bgRenderTexture.Release ();
+	}
+
 	void InitSpritePool ()
 	{
 		for (int i = 0; i < 200; i++) {
@@ -180,9 +187,7 @@ public class DrawLine2 : MonoBehaviour {
 			sprite = Instantiate (brushSprite);
 			sprite.transform.parent = brushSpriteHolder.transform;
 			sprite.layer = LayerMask.NameToLayer ("DrawingHidden");
-			// A new sprite is pushed onto the pool while active; a later pop of it re-places it
-			// and removes its earlier stroke point.
-			poolSprites.Push (sprite);
+			// A new sprite joins the pool when it is baked, not while it shows its stroke point.
 		}
 
 		sprite.transform.position = converted;
@@ -201,7 +206,6 @@ public class DrawLine2 : MonoBehaviour {
 			sprite = Instantiate (brushSprite);
 			sprite.transform.parent = brushSpriteHolder.transform;
 			sprite.layer = LayerMask.NameToLayer ("DrawingHidden");
-			poolSprites.Push (sprite);
 		}
 		sprite.transform.position = pos;
 		spriteCounter++;

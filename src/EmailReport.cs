@@ -924,6 +924,7 @@ public class EmailReport : MonoBehaviour
 
         // Get the raw bytes for the screenshot
         bytes = tex.EncodeToPNG();
+        Destroy(tex);
     }
 
     /// <summary>
@@ -946,6 +947,7 @@ public class EmailReport : MonoBehaviour
 
         // Get the raw bytes for the screenshot
         bytes = tex.EncodeToPNG();
+        Destroy(tex);
     }
 
     #endregion

@@ -158,12 +158,12 @@ public class Gamification : MonoBehaviour
 	public static string DoFormat(float myNumber)
 	{
 		// Two-decimal text, with whole numbers shown without decimals, for example 3.00 shows as
-		// "3" and 3.25 as "3.25". For negative values the int cast rounds toward zero.
+		// "3" and 3.25 as "3.25"; 2.999 rounds to "3" as its text does.
 		var s = string.Format("{0:0.00}", myNumber);
 
 		if (s.EndsWith("00"))
 		{
-			return ((int)myNumber).ToString();
+			return Mathf.RoundToInt(myNumber).ToString();
 		}
 		else
 		{
@@ -350,7 +350,7 @@ public class Gamification : MonoBehaviour
 				//move diagonally
 				animSprites[i][0].rectTransform.anchoredPosition =
 					new Vector2(animSprites[i][0].rectTransform.anchoredPosition.x,
-					            defaultAnimValues[i][0] + (1 + Mathf.Sin(higherBetterAnimSpeed * Time.time) * higherBetterAnimScale));
+					            defaultAnimValues[i][0] + Mathf.Sin(higherBetterAnimSpeed * Time.time) * higherBetterAnimScale);
 
 				animSprites[i][1].rectTransform.anchoredPosition =
 					new Vector2(animSprites[i][1].rectTransform.anchoredPosition.x,
@@ -667,7 +667,7 @@ public class Gamification : MonoBehaviour
 			{
 				metricsToShow.Add("NewBestStreak");
 			}
-			else if (CRTcurrentStreak >= CRTaverageStreak)
+			else if (CRTcurrentStreak > 0 && CRTcurrentStreak >= CRTaverageStreak)
 			{
 				metricsToShow.Add("BeatAverageStreak");
 			}

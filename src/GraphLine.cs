@@ -23,11 +23,12 @@ public class GraphLine : MonoBehaviour
 
     /// <summary>
     /// Keeps the caller's list by reference, so later changes to that list move the circles.
-    /// Clearing first empties the previous list object, which may also be the caller's.
+    /// Clearing first empties the previous list object, unless the caller passes it again.
     /// </summary>
     public void SetInputs(List<float> inputs, bool animate)
     {
-        this.inputs.Clear();
+        if (this.inputs != inputs)
+            this.inputs.Clear();
         this.inputs = inputs;
         if (!animate)
             SnapCirclesToPosition();

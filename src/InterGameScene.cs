@@ -45,12 +45,12 @@ public class InterGameScene : MonoBehaviour
     {
         screen.On();
         resendingIndicator.SetActive(false);
-        Invoke("Animate", introWaitDuration);
 
         // Before the last stage the scene runs on a timer: one second wait, 1.5 second tween, one
         // second wait, then the next scene.
         if (stage < 5)
         {
+            Invoke("Animate", introWaitDuration);
             border.enabled = false;
             endButton.gameObject.SetActive(false);
             Invoke("NextScene", introWaitDuration + scaleDuration + outroWaitDuration);
@@ -82,9 +82,8 @@ public class InterGameScene : MonoBehaviour
             cText.text = MasterStorage.Instance.ActiveSession.CRT.CalculatedCorrectResponses.ToString() + " out of " + MasterStorage.Instance.ActiveSession.CRT.TrialCount.ToString();
             nText.text = MasterStorage.Instance.ActiveSession.NBack.CalculatedCorrectResponses.ToString() + " Correct";
             dText.text = MasterStorage.Instance.ActiveSession.DSST.CalculatedCorrectResponses.ToString() + " Complete";
-            // Integer division in milliseconds drops the remainder, so 12999 ms shows as 12
-            // seconds.
-            tText.text = (Mathf.RoundToInt(MasterStorage.Instance.ActiveSession.TMT.CalculatedTimeCompleteGameInMillisecs / 1000)).ToString() + " Seconds";
+            // Rounded to whole seconds, so 12999 ms shows as 13 seconds.
+            tText.text = (Mathf.RoundToInt(MasterStorage.Instance.ActiveSession.TMT.CalculatedTimeCompleteGameInMillisecs / 1000f)).ToString() + " Seconds";
 
             if (DataSentOK)
             {

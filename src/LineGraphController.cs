@@ -51,7 +51,7 @@ public class LineGraphController : MonoBehaviour
         if (totalSessions < 1)
         {
             noDataDisplay.gameObject.SetActive(true);
-            CleanUpGraphContainer();
+            ClearGraph();
             return;
         }
         else
@@ -117,11 +117,11 @@ public class LineGraphController : MonoBehaviour
         CleanUpGraphContainer();
 
         int totalData = MasterStorage.Instance.GetGameDataCount<T>(retrievalID);
-        // This cleanup repeats the one above; the empty state also clears the date labels.
+        // With no data the tracked lines of the previous test go too.
         if (totalData < 1)
         {
             noDataDisplay.gameObject.SetActive(true);
-            CleanUpGraphContainer();
+            ClearGraph();
             return;
         }
         else

@@ -193,12 +193,11 @@ public class MasterStorage
     }
 
     /// <summary>
-    /// Passes the active session, so while a session is open an ad hoc game is written under that
-    /// session's id rather than as ad hoc.
+    /// Passes no session, so an ad hoc game is written as ad hoc even while a session is open.
     /// </summary>
     public void SaveAdHocGame(AbstractStorage storage)
     {
-        SaveCompletedGame(storage, activeSession);
+        SaveCompletedGame(storage, null);
     }
 
     public int GetTotalSessionsCount()

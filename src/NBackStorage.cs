@@ -96,8 +96,7 @@ public class NBackStorage : AbstractStorage
     }
 
     /// <summary>
-    /// With no correct trials this divides 0 by 0 as float, giving NaN, and the cast to int has no
-    /// defined useful value.
+    /// With no correct trials there is no latency to average, and 0 is returned.
     /// </summary>
     public int CalculatedAverageLatencyForCorrectResponsesInMilisecs
     {
@@ -114,7 +113,7 @@ public class NBackStorage : AbstractStorage
                 }
             }
 
-            return (int)(latencies / correct);
+            return correct == 0 ? 0 : (int)(latencies / correct);
         }
     }
 
@@ -173,8 +172,8 @@ public class NBackStorage : AbstractStorage
     }
 
     /// <summary>
-    /// Keyboard wins only if it beats mouse; touch wins ties and also wins when keyboard ties mouse
-    /// and touch is at least mouse.
+    /// Keyboard wins only if it beats both mouse and touch, then mouse only if it beats touch; touch
+    /// wins ties.
     /// </summary>
     public int CalculatedDominantInputType
     {
@@ -203,7 +202,7 @@ public class NBackStorage : AbstractStorage
                 }
             }
 
-            if (keyboardResponses > mouseResponses)
+            if (keyboardResponses > mouseResponses && keyboardResponses > touchResponses)
             {
                 return (int)AppManager.InputTypes.Keyboard;
             }
@@ -249,9 +248,8 @@ public class NBackStorage : AbstractStorage
         var storages = MasterStorage.Instance.GetGameData<NBackStorage>(0, count, MasterStorage.RetrievalId.Both);
 
         int lowest = int.MaxValue;
-        // Loop stops at Count - 1, so the newest game by creation time is left out; with no games
-        // int.MaxValue is returned.
-        for (int i = 0; i < storages.Count - 1; i++)
+        // With no games int.MaxValue is returned.
+        for (int i = 0; i < storages.Count; i++)
         {
             if (storages[i].CalculatedQuickestCorrectAnswerInMillisecs < lowest)
             {
@@ -289,7 +287,7 @@ public class NBackStorage : AbstractStorage
         var storages = MasterStorage.Instance.GetGameData<NBackStorage>(0, count, MasterStorage.RetrievalId.Both);
 
         int most = 0;
-        for (int i = 0; i < storages.Count - 1; i++)
+        for (int i = 0; i < storages.Count; i++)
         {
             if (storages[i].CalculatedCorrectResponses > most)
             {
@@ -310,7 +308,7 @@ public class NBackStorage : AbstractStorage
         var storages = MasterStorage.Instance.GetGameData<NBackStorage>(0, count, MasterStorage.RetrievalId.Both);
 
         int best = 0;
-        for (int i = 0; i < storages.Count - 1; i++)
+        for (int i = 0; i < storages.Count; i++)
         {
             if (storages[i].StoredBestStreak > best)
             {

@@ -127,10 +127,9 @@ public class RadarData : MonoBehaviour
 		result.anticipations = anticipations;
 		result.incorrect = incorrect;
 		var inputType = RadarSchemas.InputType.UNKNOWN;
-		// Chooses the dominant input without a full three-way comparison. If keyboard wins over
-		// mouse but loses to touch (for example K=3, M=1, T=5), the result is still KEYBOARD. A
+		// Chooses the dominant input: keyboard must beat mouse and touch, mouse must beat touch. A
 		// quarter with no trials returns UNKNOWN.
-		if (keyboardCount > mouseCount)
+		if (keyboardCount > mouseCount && keyboardCount > touchscreenCount)
 		{
 			inputType = RadarSchemas.InputType.KEYBOARD;
 		}
@@ -254,7 +253,7 @@ public class RadarData : MonoBehaviour
 		result.correct = correct;
 		result.incorrect = incorrect;
 		var inputType = RadarSchemas.InputType.UNKNOWN;
-		if (keyboardCount > mouseCount)
+		if (keyboardCount > mouseCount && keyboardCount > touchscreenCount)
 		{
 			inputType = RadarSchemas.InputType.KEYBOARD;
 		}
@@ -366,7 +365,7 @@ public class RadarData : MonoBehaviour
 
 		result.incorrect = totalErrors;
 		var inputType = RadarSchemas.InputType.UNKNOWN;
-		if (keyboardCount > mouseCount)
+		if (keyboardCount > mouseCount && keyboardCount > touchscreenCount)
 		{
 			inputType = RadarSchemas.InputType.KEYBOARD;
 		}

@@ -120,7 +120,7 @@ public class RadarPrefs
     /// Runs when the game loads, before scene objects wake, so the values are in memory before
     /// anything reads them.
     /// </summary>
-    [RuntimeInitializeOnLoadMethod]
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
     private static void Init()
     {
         // A key that is missing loads as an empty string, never as null.

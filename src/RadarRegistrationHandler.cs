@@ -339,7 +339,7 @@ public class RadarRegistrationHandler : Singleton<RadarRegistrationHandler>
         Dictionary<string, string> getAccessHeaders = getAccessForm.headers;
         getAccessHeaders["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("CLIENT_ID:CLIENT_SECRET"));
         var data = getAccessForm.data;
-        WWW request = new WWW(this.ServerURL + "/oauth/token", data, getAccessHeaders);
+        WWW request = new WWW(this.ServerURL + "oauth/token", data, getAccessHeaders);
 
         yield return request;
 

@@ -24,6 +24,7 @@ public class RadarSubmitDataController : MonoBehaviour
     public Text tText;
 
     private SessionStorage session;
+    private int statusFontSize;
 
     public Button retryBtn;
     public Button finishBtn;
@@ -32,6 +33,7 @@ public class RadarSubmitDataController : MonoBehaviour
     {
         // Subscribes with += so other listeners on the same animation controller still run.
         GetComponent<MenuScreenAnimController>().onAction += Setup;
+        statusFontSize = statusText.fontSize;
     }
 
     private void SubmissionSuccess()
@@ -203,6 +205,7 @@ public class RadarSubmitDataController : MonoBehaviour
         finishBtnText.text = AppManager.GetString(Strings.S.OK);
 
         statusText.text = string.Empty;
+        statusText.fontSize = statusFontSize;
         waitingIndicator.SetActive(false);
         finishBtn.gameObject.SetActive(false);
 
@@ -214,9 +217,8 @@ public class RadarSubmitDataController : MonoBehaviour
             + AppManager.GetString(Strings.S.RADARCorrect);
         dText.text = session.DSST.CalculatedCorrectResponses.ToString() + " "
             + AppManager.GetString(Strings.S.RADARComplete);
-        // The division is integral, so this truncates before rounding: 12999 ms gives 12 seconds,
-        // not 13.
-        tText.text = Mathf.RoundToInt(session.TMT.CalculatedTimeCompleteGameInMillisecs / 1000).ToString() + " "
+        // Rounded to whole seconds: 12999 ms gives 13 seconds.
+        tText.text = Mathf.RoundToInt(session.TMT.CalculatedTimeCompleteGameInMillisecs / 1000f).ToString() + " "
             + AppManager.GetString(Strings.S.RADARSeconds);
 
         // A flag missing from PlayerPrefs counts as sent (default 1), so a first run does a full

@@ -50,6 +50,7 @@ public class RenderLines : MonoBehaviour {
 	public void StartIntro () {
 		this.isFading = true;
 
+        lineWidth = 0;
         lineRenderer.startWidth = 0;
 		lineRenderer.endWidth = 0;
 

@@ -530,13 +530,24 @@ public class ReportGenerator : MonoBehaviour
         csv.Append("EducationLevel").Append(",");
         csv.Append("Notes").Append(",");
         csv.AppendLine();
-        csv.Append(userData.patientCode).Append(",");
+        csv.Append(CSVText(userData.patientCode)).Append(",");
         csv.Append(userData.age).Append(",");
         csv.Append(userData.male).Append(",");
         csv.Append(userData.leftHanded).Append(",");
-        csv.Append(userData.location).Append(",");
-        csv.Append(userData.educationLevel).Append(",");
-        csv.Append(userData.notes).Append(",");
+        csv.Append(CSVText(userData.location)).Append(",");
+        csv.Append(CSVText(userData.educationLevel)).Append(",");
+        csv.Append(CSVText(userData.notes)).Append(",");
+    }
+
+    /// <summary>
+    /// Text typed by the user, quoted when it holds a comma, quote or line break, so it stays one
+    /// field.
+    /// </summary>
+    static string CSVText(string text)
+    {
+        if (text == null || text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            return text;
+        return "\"" + text.Replace("\"", "\"\"") + "\"";
     }
 
     /// <summary>

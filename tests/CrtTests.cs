@@ -20,7 +20,7 @@ namespace Tests
         }
 
         /// <summary>The arrow on screen ("Left" or "Right"), waited for in steps of 0.05 s; null if none comes.</summary>
-        static string WaitArrow(PlayerSession player)
+        internal static string WaitArrow(PlayerSession player)
         {
             for (int i = 0; i < 120; i++)
             {

@@ -115,7 +115,7 @@ namespace Tests
                 player.Ok("add RotateMe magnitude=0,0,90");
                 player.Ok("add FitQuadToCamera");
                 player.Ok("add FitQuadToCameraLargest");
-                player.Ok("add Distribute prefab=Digit6 refCamera=\"Main Camera\" debugText=PerfTracker elements=UVWXYZ");
+                player.Ok("add Distribute prefab=Digit6 refCamera=\"Main Camera\" debugText=PerfTracker elements=VWXYZ");
                 player.Ok("add UiEvent");
                 player.Ok("add DrawLine");
                 player.Ok("wait 1");
@@ -123,8 +123,9 @@ namespace Tests
                 Assert.Contains("object RotateMe pos=(0, 0) rot=(0, 0, 99) scale=(1, 1, 1)", screen);
                 Assert.Contains("object FitQuadToCamera pos=(0, 0) rot=(0, 0, 0) scale=(17.78, 10, 0)", screen);
                 Assert.Contains("object FitQuadToCameraLargest pos=(0, 0) rot=(0, 0, 0) scale=(17.78, 17.78, 0)", screen);
-                Assert.Equal(new[] { "U pos=(-2.58, 0) text=\"U\"", "V pos=(-1.55, 0) text=\"V\"", "W pos=(-0.52, 0) text=\"W\"",
-                        "X pos=(0.51, 0) text=\"X\"", "Y pos=(1.55, 0) text=\"Y\"", "Z pos=(2.58, 0) text=\"Z\"" },
+                // Five elements: five nodes, made once and spread over the width.
+                Assert.Equal(new[] { "V pos=(-2.58, 0) text=\"V\"", "W pos=(-1.29, 0) text=\"W\"", "X pos=(0, 0) text=\"X\"",
+                        "Y pos=(1.29, 0) text=\"Y\"", "Z pos=(2.58, 0) text=\"Z\"" },
                     screen.Where(l => l.StartsWith("object Distribute/")).Select(l => l.Substring("object Distribute/".Length)));
                 Assert.DoesNotContain(player.Output, l => l.Contains("Exception"));
             }

@@ -70,14 +70,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Paging: with no sessions both tabs say there is not enough data and show no paging; with
-        /// nine, Previous stops at the oldest seven (not seven back) and Next at the newest, on the
+        /// Paging: with no sessions both tabs say there is not enough data and show no paging, and so
+        /// does an advanced data tab with no results, without the line of the tab before; with nine, Previous stops at the oldest seven (not seven back) and Next at the newest, on the
         /// seven-session tab, the single-session tab (one session a step) and an advanced data tab.
         /// </summary>
         [Fact]
         public void PagingStopsAtTheOldestAndNewestAndNoDataIsSaid()
         {
-            using (var data = new StoredData(0))
+            using (var data = new StoredData(0, 3))
             using (var player = new PlayerSession("--data", data.Path))
             {
                 data.OpenHistory(player);
@@ -87,6 +87,15 @@ namespace Tests
                 List<string> screen = player.Ok("screen");
                 Assert.Contains("text " + Graph + "NoData/Text \"Not enough data yet.\"", screen);
                 Assert.DoesNotContain(screen, l => l.Contains("Btn \"Previous\"") || l.Contains("Btn \"Next\"") || l.Contains("GraphLine"));
+
+                player.Ok("click " + History + "AdvancedDataBtn");
+                player.Ok("wait 3");
+                Assert.Contains(player.Ok("screen"), l => l.StartsWith("image " + Graph + "Canvas/GraphLineCRT(Clone)/Circle2 "));
+                player.Ok("click TBTTabBtn");
+                player.Ok("wait 1");
+                screen = player.Ok("screen");
+                Assert.Contains("text " + Graph + "NoData/Text \"Not enough data yet.\"", screen);
+                Assert.DoesNotContain(screen, l => l.Contains("GraphLine"));
             }
 
             using (var data = new StoredData(9))

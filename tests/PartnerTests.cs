@@ -20,8 +20,9 @@ namespace Tests
         /// From the begin test button (the partner's intro, the research platform's begin test
         /// screen): the questionnaire, then each game through its instructions; the games
         /// but TMT run out their time, TMT is dragged node to node. Ends on the stage 5 panel.
+        /// The first wrongCrtAnswers CRT arrows are answered the wrong way.
         /// </summary>
-        internal static void PlaySession(PlayerSession player)
+        internal static void PlaySession(PlayerSession player, int wrongCrtAnswers = 0)
         {
             player.Ok("click BeginTestButton");
             WaitFor(player, "Questionnaire");
@@ -36,6 +37,12 @@ namespace Tests
                 while (Scene(player) == "scene InstructionsScene")
                     player.Ok("click NextButton");
                 Assert.Equal("scene " + game, Scene(player));
+                for (int i = 0; game == "CRT" && i < wrongCrtAnswers; i++)
+                {
+                    string arrow = CrtTests.WaitArrow(player);
+                    player.Ok("wait 0.25");
+                    player.Ok(arrow == "Left" ? "key RightArrow" : "key LeftArrow");
+                }
             }
             string[] nodes = null, previous;
             do
@@ -58,9 +65,11 @@ namespace Tests
                 string dir = server.Dir;
                 using (var player = new PlayerSession("--variant", "partner", "--partner-url", server.Url.TrimEnd('/')))
                 {
-                    PlaySession(player);
+                    PlaySession(player, 3);
                     var screen = player.Ok("screen");
                     Assert.Contains("text Canvas/InterGameScreen/GameInfoPanel/Questionnaire/Result \"Completed\"", screen);
+                    // The summary panel animates no test icon.
+                    Assert.DoesNotContain(player.Output, l => l.Contains("tween dropped"));
                     Assert.Contains("text Canvas/InterGameScreen/SubmissionEnd \"Test completed!\\nThank you for participating.\"", screen);
                     Assert.Contains("button Canvas/InterGameScreen/EndButton \"End Test\"", screen);
 
@@ -73,6 +82,10 @@ namespace Tests
                     string csv = (string)records[1]["body"]["weltatia_sg004"];
                     Assert.StartsWith("CRT,", csv);
                     Assert.Contains(",Timeout,", csv);
+                    // The three wrong presses: the session's count and the quarters' incorrect responses.
+                    JToken crt = records[1]["body"];
+                    Assert.Equal(3, (int)crt["weltatia_s005"]);
+                    Assert.Equal(3, new[] { 10, 15, 20, 25 }.Sum(k => (int)crt["weltatia_s0" + k]));
 
                     player.Ok("click EndButton");
                     Assert.Equal("scene AndMeIntro", Scene(player));

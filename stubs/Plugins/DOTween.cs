@@ -55,6 +55,7 @@ namespace DG.Tweening
 
         internal static void Add(Tween t) { tweens.Add(t); }
         internal static void Remove(Tween t) { tweens.Remove(t); }
+        internal static int Kill(UnityEngine.Object target) { return tweens.RemoveAll(t => (object)t.target == target); }
 
         static void Update()
         {
@@ -241,6 +242,9 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         static Tweener On(Tweener t, UnityEngine.Object target) { t.target = target; return t; }
+
+        // Stops the tweens of that target where they are; completing them first is not used.
+        public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target); }
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {

@@ -66,6 +66,9 @@ namespace UnityEngine
     {
         public RenderTexture(int width, int height, int depth) : base(width, height) { }
 
+        // Nothing is held on a GPU here.
+        public void Release() { }
+
         public static RenderTexture active { get; set; }
     }
 
