@@ -51,9 +51,7 @@ namespace Player.Scenes
 
         static Animator Animated(GameObject go, bool on)
         {
-            CanvasGroup group = go.AddComponent<CanvasGroup>();
-            group.alpha = on ? 1 : 0;
-            group.interactable = group.blocksRaycasts = on;
+            go.AddComponent<CanvasGroup>();
             Animator animator = go.AddComponent<Animator>();
             animator.SetDefaultState(on ? "On" : "Off");
             animator.AddTransition("On", "On");

@@ -38,8 +38,14 @@ namespace UnityEngine
             lengths[state] = clipLength;
         }
 
-        // The state's clip sets the object's CanvasGroup alpha, and interactable and blocksRaycasts while alpha > 0.
-        public void SetStateAlpha(string state, float alpha) { alphas[state] = alpha; }
+        // The state's clip sets the object's CanvasGroup alpha, and interactable and blocksRaycasts while alpha > 0;
+        // the current state (the default one at first) sets it at once.
+        public void SetStateAlpha(string state, float alpha)
+        {
+            alphas[state] = alpha;
+            if (state == Current)
+                ApplyAlpha(state);
+        }
 
         public void SetDefaultState(string state) { defaultState = state; }
 
@@ -50,19 +56,24 @@ namespace UnityEngine
             for (int hops = 0; s != null && hops < 16; hops++)
             {
                 state = s;
-                float alpha;
-                CanvasGroup group = GetComponent<CanvasGroup>();
-                if (alphas.TryGetValue(s, out alpha) && group != null)
-                {
-                    group.alpha = alpha;
-                    group.interactable = group.blocksRaycasts = alpha > 0;
-                }
+                ApplyAlpha(s);
                 float length;
                 lengths.TryGetValue(s, out length);
                 normalizedTime = length > 0 ? 0 : 1;
                 if (length > 0)
                     return;
                 s = Next(s);
+            }
+        }
+
+        void ApplyAlpha(string s)
+        {
+            float alpha;
+            CanvasGroup group = GetComponent<CanvasGroup>();
+            if (alphas.TryGetValue(s, out alpha) && group != null)
+            {
+                group.alpha = alpha;
+                group.interactable = group.blocksRaycasts = alpha > 0;
             }
         }
 
