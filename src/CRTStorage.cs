@@ -466,11 +466,11 @@ public class CRTStorage : AbstractStorage
             {
                 avg += (int)extra;
             }
-            return (float)avg / ((float)gameData.Count + 1.0f);
+            return avg / ((float)gameData.Count + 1.0f);
         }
 
         // With no saved sessions and no extra, this divides 0 by 0 and yields NaN.
-        return (float)avg / gameData.Count;
+        return avg / gameData.Count;
     }
     /// <summary>
     /// Same scheme as above, using each session's stored mean latency of correct responses.
@@ -491,10 +491,10 @@ public class CRTStorage : AbstractStorage
             {
                 avg += (int)extra;
             }
-            return (float)avg / ((float)gameData.Count + 1.0f);
+            return avg / ((float)gameData.Count + 1.0f);
         }
 
-        return (float)avg / gameData.Count;
+        return avg / gameData.Count;
     }
     public static float AveragePrematurePresses()
     {
@@ -506,7 +506,7 @@ public class CRTStorage : AbstractStorage
         {
             avg += gameData[i].StoredAnticipations;
         }
-        return (float)avg / gameData.Count;
+        return avg / gameData.Count;
     }
     public static float AverageWrongAnswers()
     {
@@ -518,7 +518,7 @@ public class CRTStorage : AbstractStorage
         {
             avg += gameData[i].StoredAverageWrongAnswers;
         }
-        return (float)avg / gameData.Count;
+        return avg / gameData.Count;
     }
     public static int QuickestCorrectResponseTime()
     {
@@ -630,7 +630,7 @@ public class CRTStorage : AbstractStorage
         {
             avg += gameData[i].StoredAverageNumberOfErrors;
         }
-        return (float)avg / gameData.Count;
+        return avg / gameData.Count;
     }
     public static float AverageNumberOfWrongAnswers()
     {
@@ -642,7 +642,7 @@ public class CRTStorage : AbstractStorage
         {
             avg += gameData[i].StoredAverageWrongAnswers;
         }
-        return (float)avg / gameData.Count;
+        return avg / gameData.Count;
     }
     public static int BestStreak()
     {
