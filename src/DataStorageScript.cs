@@ -10,7 +10,7 @@ public class DataStorageScript : MonoBehaviour
     /// bound. Every trial has the same signal, position and response, so only latency varies
     /// between runs.
     /// </summary>
-    public static CRTStorage CrateRandomCRT()
+    public static CRTStorage CreateRandomCRT()
     {
         var CRT = new CRTStorage();
         CRT.TimeStarted = System.DateTime.Now;
@@ -33,7 +33,7 @@ public class DataStorageScript : MonoBehaviour
 
         return CRT;
     }
-    public static TMTStorage CrateRandomTMT()
+    public static TMTStorage CreateRandomTMT()
     {
         var TMT = new TMTStorage();
 
@@ -61,7 +61,7 @@ public class DataStorageScript : MonoBehaviour
     /// Every answer is Never, so each generated questionnaire scores 800 per trial, e.g. 12 trials
     /// give 9600.
     /// </summary>
-    public static QuestionaireStorage CrateRandomQuestionaire()
+    public static QuestionaireStorage CreateRandomQuestionaire()
     {
         var storage = new QuestionaireStorage();
 
@@ -80,7 +80,7 @@ public class DataStorageScript : MonoBehaviour
 
         return storage;
     }
-    public static DSSTStorage CrateRandomDSST()
+    public static DSSTStorage CreateRandomDSST()
     {
         var storage = new DSSTStorage();
 
@@ -105,7 +105,7 @@ public class DataStorageScript : MonoBehaviour
     /// Stimulus and Response are both "1", so every generated trial counts as correct for the
     /// n-back statistics.
     /// </summary>
-    public static NBackStorage CrateRandomNBACK()
+    public static NBackStorage CreateRandomNBACK()
     {
         var storage = new NBackStorage();
 
@@ -130,14 +130,14 @@ public class DataStorageScript : MonoBehaviour
     /// Order matters: CreateNewSession must run first because SaveCompletedSession reads
     /// ActiveSession and then clears it to null.
     /// </summary>
-    public static void CrateNewSessionTestData()
+    public static void CreateNewSessionTestData()
     {
         MasterStorage.Instance.CreateNewSession();
-        MasterStorage.Instance.ActiveSession.CRT = CrateRandomCRT();
-        MasterStorage.Instance.ActiveSession.TMT = CrateRandomTMT();
-        MasterStorage.Instance.ActiveSession.DSST = CrateRandomDSST();
-        MasterStorage.Instance.ActiveSession.NBack = CrateRandomNBACK();
-        MasterStorage.Instance.ActiveSession.Questionaire = CrateRandomQuestionaire();
+        MasterStorage.Instance.ActiveSession.CRT = CreateRandomCRT();
+        MasterStorage.Instance.ActiveSession.TMT = CreateRandomTMT();
+        MasterStorage.Instance.ActiveSession.DSST = CreateRandomDSST();
+        MasterStorage.Instance.ActiveSession.NBack = CreateRandomNBACK();
+        MasterStorage.Instance.ActiveSession.Questionaire = CreateRandomQuestionaire();
         MasterStorage.Instance.SaveCompletedSession();
     }
 
@@ -155,19 +155,19 @@ public class DataStorageScript : MonoBehaviour
             case 0:
                 // Runs after a session has been saved, when ActiveSession is null, so
                 // SaveCompletedGame takes the ad hoc path.
-                MasterStorage.Instance.SaveAdHocGame(CrateRandomCRT());
+                MasterStorage.Instance.SaveAdHocGame(CreateRandomCRT());
                 break;
             case 1:
-                MasterStorage.Instance.SaveAdHocGame(CrateRandomTMT());
+                MasterStorage.Instance.SaveAdHocGame(CreateRandomTMT());
                 break;
             case 2:
-                MasterStorage.Instance.SaveAdHocGame(CrateRandomDSST());
+                MasterStorage.Instance.SaveAdHocGame(CreateRandomDSST());
                 break;
             case 3:
-                MasterStorage.Instance.SaveAdHocGame(CrateRandomNBACK());
+                MasterStorage.Instance.SaveAdHocGame(CreateRandomNBACK());
                 break;
             case 4:
-                MasterStorage.Instance.SaveAdHocGame(CrateRandomQuestionaire());
+                MasterStorage.Instance.SaveAdHocGame(CreateRandomQuestionaire());
                 break;
             
             
@@ -182,7 +182,7 @@ public class DataStorageScript : MonoBehaviour
     {
         for (int i = 0; i < sessions; i++)
         {
-            CrateNewSessionTestData();
+            CreateNewSessionTestData();
 
             CreateRandomAdhoc();
             CreateRandomAdhoc();

@@ -247,9 +247,9 @@ namespace Tests
                 MasterStorage.Instance.userData.physicianEmail = email;
                 MasterStorage.Instance.SaveUserData();
                 for (int i = 0; i < sessions; i++)
-                    DataStorageScript.CrateNewSessionTestData();
+                    DataStorageScript.CreateNewSessionTestData();
                 for (int i = 0; i < adHocCrt; i++)
-                    MasterStorage.Instance.SaveAdHocGame(DataStorageScript.CrateRandomCRT());
+                    MasterStorage.Instance.SaveAdHocGame(DataStorageScript.CreateRandomCRT());
                 Sessions = MasterStorage.Instance.GetSessions(0, sessions);
             }
         }

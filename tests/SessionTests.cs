@@ -108,7 +108,7 @@ namespace Tests
 
         static CRTStorage Crt(int year)
         {
-            CRTStorage crt = DataStorageScript.CrateRandomCRT();
+            CRTStorage crt = DataStorageScript.CreateRandomCRT();
             crt.TimeStarted = new DateTime(year, 1, 1);
             return crt;
         }
@@ -135,12 +135,12 @@ namespace Tests
                     if (i == 0)
                         storage.SaveAdHocGame(Crt(2005));
                     storage.ActiveSession.CRT = Crt(2010 + i);
-                    storage.ActiveSession.Questionaire = DataStorageScript.CrateRandomQuestionaire();
-                    storage.ActiveSession.NBack = DataStorageScript.CrateRandomNBACK();
+                    storage.ActiveSession.Questionaire = DataStorageScript.CreateRandomQuestionaire();
+                    storage.ActiveSession.NBack = DataStorageScript.CreateRandomNBACK();
                     storage.SaveTemporarySession();
                     Assert.True(File.Exists(Path.Combine(user, "Temp", "CRT")) && File.Exists(Path.Combine(user, "Temp", "NBack")));
-                    storage.ActiveSession.DSST = DataStorageScript.CrateRandomDSST();
-                    storage.ActiveSession.TMT = DataStorageScript.CrateRandomTMT();
+                    storage.ActiveSession.DSST = DataStorageScript.CreateRandomDSST();
+                    storage.ActiveSession.TMT = DataStorageScript.CreateRandomTMT();
                     storage.SaveCompletedSession();
                     Assert.Null(storage.ActiveSession);
                     Assert.False(storage.HasPendingSession());
