@@ -229,7 +229,7 @@ public class CRTStorage : AbstractStorage
             {
                 // 577 ms average latency maps to 2000, and each millisecond faster adds 8. For
                 // example, 327 ms gives 4000 and 827 ms gives 0; results are clamped to 0..4000.
-                return CalculatedCorrectResponses == 0 ? 0 : UnityEngine.Mathf.Clamp((577- CalculatedAverageLatencyForCorrecResponsesInMillisecs)*8+2000,0, 4000);
+                return CalculatedCorrectResponses == 0 ? 0 : UnityEngine.Mathf.Clamp((577- CalculatedAverageLatencyForCorrecResponsesInMillisecs)*8+2000,0, AppManager.MaxIndexScore);
             }
         }
     }

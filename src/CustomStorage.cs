@@ -99,7 +99,7 @@ public class TMTStorage : AbstractStorage  {
         // A faster overall time gives a higher score, clamped to 0..4000. For example, 20000 ms
         // gives (7000 * 0.09) + 2000 = 2630, and 27000 ms gives exactly 2000. About 49222 ms or
         // slower reaches 0.
-        get { return Mathf.Clamp((int)((27000 - CalculatedTimeCompleteGameInMillisecs) * 0.09f + 2000f), 0, 4000); }
+        get { return Mathf.Clamp((int)((27000 - CalculatedTimeCompleteGameInMillisecs) * 0.09f + 2000f), 0, AppManager.MaxIndexScore); }
     }
     public int CalculatedTimeCompleteGameInMillisecs {
         // Whole-session wall time, truncated to int. If TimeCompleted is earlier than TimeStarted,

@@ -125,7 +125,7 @@ public class DSSTStorage : AbstractStorage
         {
             // 68 correct answers map to 2000, and each answer more or fewer moves the score by 50.
             // For example, 108 or more gives 4000 and 28 or fewer gives 0.
-            return UnityEngine.Mathf.Clamp((CalculatedCorrectResponses - 68) * 50 + 2000, 0, 4000);
+            return UnityEngine.Mathf.Clamp((CalculatedCorrectResponses - 68) * 50 + 2000, 0, AppManager.MaxIndexScore);
         }
     }
     public int CalculatedCorrectResponses

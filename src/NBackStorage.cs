@@ -44,7 +44,7 @@ public class NBackStorage : AbstractStorage
     {
         get
         {
-            return UnityEngine.Mathf.Clamp((CalculatedCorrectResponses - 28) * 167 + 2000, 0, 4000);
+            return UnityEngine.Mathf.Clamp((CalculatedCorrectResponses - 28) * 167 + 2000, 0, AppManager.MaxIndexScore);
         }
     }
 
