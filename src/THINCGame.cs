@@ -196,25 +196,25 @@ public abstract class THINCGame : MonoBehaviour {
     }
 
     protected virtual void Update_Intro() {
-        bool isAnyAnimatorIn_USHER_DONE = true;
+        bool areAllAnimatorsDone = true;
 
-        foreach (Animator animator_UUT in introOutroAnimators) {
+        foreach (Animator animator in introOutroAnimators) {
             // An animator that is not yet initialised cannot report state, so the intro is treated
             // as unfinished rather than read early.
-            if (!animator_UUT.isInitialized) {
-                isAnyAnimatorIn_USHER_DONE = false;
+            if (!animator.isInitialized) {
+                areAllAnimatorsDone = false;
                 break;
             }
 
             // Any single animator outside USHER_DONE holds the intro; with an empty list the game
             // starts on the first frame.
-            if (!animator_UUT.GetCurrentAnimatorStateInfo(LAYER_USHER).IsName("USHER.USHER_DONE")) {
-                isAnyAnimatorIn_USHER_DONE = false;
+            if (!animator.GetCurrentAnimatorStateInfo(LAYER_USHER).IsName("USHER.USHER_DONE")) {
+                areAllAnimatorsDone = false;
                 break;
             }
         }
 
-        if (isAnyAnimatorIn_USHER_DONE && isIntroTweenDone) {
+        if (areAllAnimatorsDone && isIntroTweenDone) {
             StartGame();
         }
     }
@@ -225,24 +225,24 @@ public abstract class THINCGame : MonoBehaviour {
             return;
         }
 
-        bool isAnyAnimatorIn_USHER_DONE = true;
+        bool areAllAnimatorsDone = true;
 
         // check whether every animator has finished playing its USHER_OUTRO state
-        foreach (Animator animator_UUT in introOutroAnimators) {
-            if (!animator_UUT.GetCurrentAnimatorStateInfo(LAYER_USHER).IsName("USHER.USHER_OUTRO")) {
-                isAnyAnimatorIn_USHER_DONE = false;
+        foreach (Animator animator in introOutroAnimators) {
+            if (!animator.GetCurrentAnimatorStateInfo(LAYER_USHER).IsName("USHER.USHER_OUTRO")) {
+                areAllAnimatorsDone = false;
                 break;
             }
             // Being in USHER_OUTRO is not enough; normalizedTime below 1 means the clip is still
             // playing.
-            if (animator_UUT.GetCurrentAnimatorStateInfo(LAYER_USHER).normalizedTime < 1.0f) {
-                isAnyAnimatorIn_USHER_DONE = false;
+            if (animator.GetCurrentAnimatorStateInfo(LAYER_USHER).normalizedTime < 1.0f) {
+                areAllAnimatorsDone = false;
                 break;
             }
         }
 
         // if all the animators are done with the outro
-        if (isAnyAnimatorIn_USHER_DONE) {
+        if (areAllAnimatorsDone) {
             // then go back to the idle mode
             gameState = GameStates.IDLE;
             // we can also release the state updater, 
