@@ -85,7 +85,7 @@ public class NodeSequence : MonoBehaviour {
         return gameVersion + 1; // levels are reported with 1-based numbering
     }
 
-    public bool PosHitsFirsttNode(Vector3 pos) {
+    public bool PosHitsFirstNode(Vector3 pos) {
         RaycastHit hit;
         string key = sequence.Substring(0, 1);
         // Casts straight along +z from the point; the 100 limit must reach past the node's
@@ -94,7 +94,7 @@ public class NodeSequence : MonoBehaviour {
     }
 
 
-    public bool IsOnFirsttNode(Vector3 pos) {
+    public bool IsOnFirstNode(Vector3 pos) {
         RaycastHit hit;
         string key = sequence.Substring(0, 1);
         // True only while the target is still the first node and the point is on it.

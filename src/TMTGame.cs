@@ -197,7 +197,7 @@ public class TMTGame : THINCGame {
                 }
             } else {
                 // first time Touched!
-                if (!isGameStarted && nodeSequencer.IsOnFirsttNode(pos)) {
+                if (!isGameStarted && nodeSequencer.IsOnFirstNode(pos)) {
                     StartGamePart2();
                 }
                 // just drawn a line, now starting a new one
@@ -262,7 +262,7 @@ public class TMTGame : THINCGame {
         currentTrial.GameVersion = metrics.GameVersion;
         metrics.Trials.Add(currentTrial);
         // No undo point is saved at the first node, so an undo never goes back past the start.
-        if (nodeSequencer.PosHitsFirsttNode(pos) == false) {
+        if (nodeSequencer.PosHitsFirstNode(pos) == false) {
             lineDrawing.SaveUndo();
         }
         lineDrawing.StartDrawing(pos);
