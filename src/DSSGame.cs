@@ -123,7 +123,7 @@ public class DSSGame : THINCGame
         GameObject _object;
 		for (int i = 0; i < buttonPositions.Length; ++i) {
 
-			_object = (GameObject) GameObject.Instantiate( prefab, buttonPositions [i],Quaternion.identity );
+			_object = GameObject.Instantiate( prefab, buttonPositions [i],Quaternion.identity );
 
 			_object.transform.parent = refButtons.transform;
 
@@ -139,7 +139,7 @@ public class DSSGame : THINCGame
 
 		for (int i = 0; i < captionPositions.Length; ++i) {
 
-			_object = (GameObject) GameObject.Instantiate( prefab, captionPositions[i],Quaternion.identity );
+			_object = GameObject.Instantiate( prefab, captionPositions[i],Quaternion.identity );
 
 			_object.transform.parent = refCaption.transform;
 

@@ -146,7 +146,7 @@ public abstract class SequencePool : MonoBehaviour
     {
         for (int index = 0; index < this.numberOfSpawnedNodes; index++)
         {
-            var obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var obj = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
             obj.transform.parent = this.transform;
             obj.transform.localPosition = new Vector3(this.xSpacing * index, this.yPos, 0.0f);
             this.objectPool.Add(index, obj);

@@ -88,7 +88,7 @@ public class TBTGame : THINCGame
         string glyphs = this.sequence.GetPossibleSequenceGlyphs();
         for (int index = 0; index < this.buttonPositions.Length; index++)
         {
-            GameObject button = GameObject.Instantiate(this.prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject button = GameObject.Instantiate(this.prefab, Vector3.zero, Quaternion.identity);
 
             button.transform.parent = this.refButtons.transform;
             button.transform.position = this.buttonPositions[index];
@@ -470,7 +470,7 @@ public class TBTGame : THINCGame
     {
         for (int index = 0; index < TOTAL_SPAWNED_NODES; index++)
         {
-            var obj = GameObject.Instantiate(this.prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var obj = GameObject.Instantiate(this.prefab, Vector3.zero, Quaternion.identity);
             obj.transform.parent = this._transform;
             // Nodes start off the right edge, spaced X_SPACING apart.
             obj.transform.localPosition = new Vector3(this.xRight + X_SPACING / 2 + X_SPACING * index, 0f, 0f);

@@ -95,13 +95,13 @@ public abstract class THINCGame : MonoBehaviour {
         // the Start functions so the initial state of the state machine is set in the individual Start functions.
 
         // make an audio device
-        audioSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+        audioSource = gameObject.AddComponent<AudioSource>();
         audioSource.playOnAwake = false;
         audioSource.spatialBlend = 0f;
 
         // A second source so the start cue can be scheduled with PlayDelayed without cutting off
         // one-shot clips on the main source.
-        audioSourceStart = transform.gameObject.AddComponent<AudioSource>() as AudioSource;
+        audioSourceStart = transform.gameObject.AddComponent<AudioSource>();
         audioSourceStart.playOnAwake = false;
         audioSourceStart.spatialBlend = 0f;
         audioSourceStart.clip = audioStart;
