@@ -6,7 +6,7 @@ using UnityEngine;
 /// the next bottom node.
 /// </summary>
 public class RenderLines : MonoBehaviour {
-    public float lineWidth = .04f;
+    public float lineWidth = LINE_WIDTH;
 
 	int lengthOfLineRenderer;
 

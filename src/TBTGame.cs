@@ -184,9 +184,8 @@ public class TBTGame : THINCGame
         this.fpsCounter.LogUpdate(this.fpsdata);
 
 
-        // Fill drops from 1 to 0 over the two-second trial; the 2.0 must stay equal to
-        // SECS_PER_TRIAL.
-        this.refTimerImage.fillAmount = (1 - (Time.time - this.timeStartedTrial)/2.0f);
+        // Fill drops from 1 to 0 over the two-second trial.
+        this.refTimerImage.fillAmount = (1 - (Time.time - this.timeStartedTrial)/SECS_PER_TRIAL);
 
         // Up game time passed
         if (Time.time >= this.timeStartedGame + 120f)
