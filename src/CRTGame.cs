@@ -145,9 +145,9 @@ public class CRTGame : THINCGame {
 
     private void ShowStimulus_Display()
     {
-        GameObject relative = (currentTrial.type == CRTTrialTypes.POINTING_LEFT ? pointingLeft : pointingRight);
-        relative.transform.localPosition = (currentTrial.side == CRTTrialSides.LEFT ? posTrialLeft : posTrialRight);
-        relative.SetActive(true);
+        GameObject stimulus = (currentTrial.type == CRTTrialTypes.POINTING_LEFT ? pointingLeft : pointingRight);
+        stimulus.transform.localPosition = (currentTrial.side == CRTTrialSides.LEFT ? posTrialLeft : posTrialRight);
+        stimulus.SetActive(true);
     }
 
     private void GetScreenData()
