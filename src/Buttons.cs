@@ -38,7 +38,7 @@ public class Buttons : MonoBehaviour {
 
 		for (int i = 0; i < TOTAL_BUTTONS; i++) {
 
-			GameObject _object = (GameObject) GameObject.Instantiate ( this.prefab, Vector3.zero, Quaternion.identity);
+			GameObject _object = GameObject.Instantiate ( this.prefab, Vector3.zero, Quaternion.identity);
 
 			_object.transform.parent = this._transform;
 

@@ -62,7 +62,7 @@ public class Distribute : MonoBehaviour {
 
 		for (int i = 0; i < numberOfNodes; i++) {
 
-			GameObject _object = (GameObject) GameObject.Instantiate ( this.prefab, Vector3.zero, Quaternion.identity);
+			GameObject _object = GameObject.Instantiate ( this.prefab, Vector3.zero, Quaternion.identity);
 
 			_object.transform.parent = this._transform;
 
