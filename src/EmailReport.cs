@@ -20,7 +20,7 @@ public class EmailReport : MonoBehaviour
 
     private string fileURL;
     private string fileName;
-    private string desktopURLt;
+    private string desktopURL;
     private string fileMIMEType = "application/rtf";
     private string reportBody = "";
     private string emailBody = "";
@@ -70,7 +70,7 @@ public class EmailReport : MonoBehaviour
             // coroutine.
             fileName = "THINC_it_" + MasterStorage.Instance.userData.patientCode + "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
 
-            desktopURLt = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "/" + fileName + ".rtf";
+            desktopURL = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "/" + fileName + ".rtf";
             fileURL = UnityEngine.Application.persistentDataPath + "/" + fileName + ".rtf";
 
         // iOS and Android write into the app's persistent data path. Windows asks the user through
@@ -102,7 +102,7 @@ public class EmailReport : MonoBehaviour
         }
         else if (AppManager.PlatformType == AppManager.PlatformTypes.OSX)
         {
-            File.WriteAllText(desktopURLt, reportBody, Encoding.ASCII);
+            File.WriteAllText(desktopURL, reportBody, Encoding.ASCII);
         }
     }
 
