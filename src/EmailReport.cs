@@ -909,12 +909,12 @@ public class EmailReport : MonoBehaviour
     /// </summary>
     void ScreenshotLine()
     {
-        RenderTexture marsRT = lineRenderTexture;
+        RenderTexture renderTexture = lineRenderTexture;
         // Set the supplied RenderTexture as the active one
-        RenderTexture.active = marsRT;
+        RenderTexture.active = renderTexture;
 
         // Create a new Texture2D and read the RenderTexture image into it
-        Texture2D tex = new Texture2D(marsRT.width, marsRT.height, TextureFormat.RGB24, false);
+        Texture2D tex = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.RGB24, false);
         // ReadPixels copies from RenderTexture.active, so the assignment above must come first.
         tex.ReadPixels(new Rect(0, 0, tex.width, tex.height), 0, 0, false);
         tex.Apply();
@@ -933,12 +933,12 @@ public class EmailReport : MonoBehaviour
     /// </summary>
     void ScreenshotSnapshot()
     {
-        RenderTexture marsRT = snapshotRenderTexture;
+        RenderTexture renderTexture = snapshotRenderTexture;
         // Set the supplied RenderTexture as the active one
-        RenderTexture.active = marsRT;
+        RenderTexture.active = renderTexture;
 
         // Create a new Texture2D and read the RenderTexture image into it
-        Texture2D tex = new Texture2D(marsRT.width, marsRT.height, TextureFormat.RGB24, false);
+        Texture2D tex = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.RGB24, false);
         tex.ReadPixels(new Rect(0, 0, tex.width, tex.height), 0, 0, false);
         tex.Apply();
 
