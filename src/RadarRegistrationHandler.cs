@@ -338,8 +338,7 @@ public class RadarRegistrationHandler : Singleton<RadarRegistrationHandler>
 
         Dictionary<string, string> getAccessHeaders = getAccessForm.headers;
         getAccessHeaders["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("CLIENT_ID:CLIENT_SECRET"));
-        var data = getAccessForm.data;
-        WWW request = new WWW(this.ServerURL + "oauth/token", data, getAccessHeaders);
+        WWW request = new WWW(this.ServerURL + "oauth/token", getAccessForm.data, getAccessHeaders);
 
         yield return request;
 
@@ -394,7 +393,6 @@ public class RadarRegistrationHandler : Singleton<RadarRegistrationHandler>
     private IEnumerator GetProjectName_CR(GetSubject_Response subjectResponse)
     {
         string url = ServerURL + "api/subjects/" + RadarPrefs.UserID;
-        UTF8Encoding utf8Encoding = new UTF8Encoding();
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         headers.Add("Authorization", "Bearer " + RadarPrefs.AccessToken);
@@ -412,7 +410,6 @@ public class RadarRegistrationHandler : Singleton<RadarRegistrationHandler>
     private IEnumerator GetExistingSourceId_CR(GetSubjectSources_Response subjectSourcesResponse)
     {
         string url = ServerURL + "api/subjects/" + RadarPrefs.UserID;
-        UTF8Encoding utf8Encoding = new UTF8Encoding();
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         headers.Add("Authorization", "Bearer " + RadarPrefs.AccessToken);
