@@ -489,19 +489,19 @@ public class RadarSubmissionHandler : MonoBehaviour
 		}
 		// JsonUtility writes enums as their integer values, so each matching field is rewritten to
 		// use the enum's name.
-		var test_re = new Regex(@"""inputType"": \d");
-		jsonString = test_re.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_InputType));
+		var enumFieldRegex = new Regex(@"""inputType"": \d");
+		jsonString = enumFieldRegex.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_InputType));
 
-		test_re = new Regex(@"""questionOne"": \d");
-		jsonString = test_re.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
-		test_re = new Regex(@"""questionTwo"": \d");
-		jsonString = test_re.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
-		test_re = new Regex(@"""questionThree"": \d");
-		jsonString = test_re.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
-		test_re = new Regex(@"""questionFour"": \d");
-		jsonString = test_re.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
-		test_re = new Regex(@"""questionFive"": \d");
-		jsonString = test_re.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
+		enumFieldRegex = new Regex(@"""questionOne"": \d");
+		jsonString = enumFieldRegex.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
+		enumFieldRegex = new Regex(@"""questionTwo"": \d");
+		jsonString = enumFieldRegex.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
+		enumFieldRegex = new Regex(@"""questionThree"": \d");
+		jsonString = enumFieldRegex.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
+		enumFieldRegex = new Regex(@"""questionFour"": \d");
+		jsonString = enumFieldRegex.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
+		enumFieldRegex = new Regex(@"""questionFive"": \d");
+		jsonString = enumFieldRegex.Replace(jsonString, new MatchEvaluator(ReplaceWithEnumName_PDQAnswer));
 
 		WWW request = new WWW(
 			topicURL,
