@@ -14,7 +14,7 @@ public class RadarData : MonoBehaviour
 	/// </summary>
 	public static RadarSchemas.Spotter_Data CRTData(SessionStorage session)
 	{
-		var result = new RadarSchemas.Spotter_Data()
+		return new RadarSchemas.Spotter_Data()
 		{
 			anticipations = session.CRT.CalculatedAnticipations,
 			appVersion = RadarAppVersion,
@@ -30,7 +30,6 @@ public class RadarData : MonoBehaviour
 			timeCompleted = (session.CRT.TimeCompleted.ToUniversalTime() - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d,
 			timeouts = session.CRT.CalculatedTimeouts
 		};
-		return result;
 	}
 
 	/// <summary>
@@ -153,7 +152,7 @@ public class RadarData : MonoBehaviour
 	/// </summary>
 	public static RadarSchemas.SymbolCheck_Data NBackData(SessionStorage session)
 	{
-		var result = new RadarSchemas.SymbolCheck_Data()
+		return new RadarSchemas.SymbolCheck_Data()
 		{
 			appVersion = RadarAppVersion,
 			completed = session.NBack.TrialCount,
@@ -169,7 +168,6 @@ public class RadarData : MonoBehaviour
 			timeCompleted = (session.NBack.TimeCompleted.ToUniversalTime() - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d,
 			timeouts = session.NBack.CalculatedTimeouts
 		};
-		return result;
 	}
 
 	/// <summary>
@@ -277,7 +275,7 @@ public class RadarData : MonoBehaviour
 	/// </summary>
 	public static RadarSchemas.CodeBreaker_Data DSSTData(SessionStorage session)
 	{
-		var result = new RadarSchemas.CodeBreaker_Data()
+		return new RadarSchemas.CodeBreaker_Data()
 		{
 			appVersion = RadarAppVersion,
 			completed = session.DSST.TrialCount,
@@ -293,7 +291,6 @@ public class RadarData : MonoBehaviour
 			time = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d,
 			timeCompleted = (session.DSST.TimeCompleted.ToUniversalTime() - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d
 		};
-		return result;
 	}
 
 	private static RadarSchemas.CodeBreakerQuarterSummary DSSTTrialsData(SessionStorage session, char group)
@@ -400,7 +397,7 @@ public class RadarData : MonoBehaviour
 	/// </summary>
 	public static RadarSchemas.Trails_Data TMTData(SessionStorage session)
 	{
-		var result = new RadarSchemas.Trails_Data()
+		return new RadarSchemas.Trails_Data()
 		{
 			appVersion = RadarAppVersion,
 			duration = session.TMT.CalculatedTimeCompleteGameInMillisecs,
@@ -430,7 +427,6 @@ public class RadarData : MonoBehaviour
 			timeCompleted = (session.TMT.TimeCompleted.ToUniversalTime() - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d,
 			wrongNode = session.TMT.CalculatedTotalWrongNodes
 		};
-		return result;
 	}
 
 	/// <summary>
@@ -439,7 +435,7 @@ public class RadarData : MonoBehaviour
 	/// </summary>
 	public static RadarSchemas.PDQ_Data QuestionnaireData(SessionStorage session)
 	{
-		var result = new RadarSchemas.PDQ_Data()
+		return new RadarSchemas.PDQ_Data()
 		{
 			appVersion = RadarAppVersion,
 			questionOne = ConvertAnswer((int)session.Questionaire.Trials[0].Id),
@@ -451,7 +447,6 @@ public class RadarData : MonoBehaviour
 			time = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d,
 			timeCompleted = (session.Questionaire.TimeCompleted.ToUniversalTime() - new System.DateTime(1970, 1, 1)).TotalMilliseconds / 1000d
 		};
-		return result;
 	}
 
 	// Helper conversions
