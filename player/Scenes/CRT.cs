@@ -5,7 +5,7 @@ namespace Player.Scenes
 {
     /// <summary>
     /// The main camera, the frame-time counter tagged PerfTracker, and CRTGame with the left and
-    /// right buttons (colliders), the divider and the two arrows. The buttons and the divider ush in
+    /// right buttons (colliders), the divider and the two arrows. The buttons and the divider come in
     /// (USHER_INTRO to USHER_DONE) and out (USHER_OUTRO).
     /// </summary>
     public static class CRT

@@ -8,7 +8,7 @@ namespace Player.Scenes
     /// <summary>
     /// The main camera, the frame-time counter tagged PerfTracker, TMTGame with its line drawing
     /// (DrawLine2) and start marker, and NodeSequence with the node prefab and the two TMTLevels
-    /// sets (4:3 and 16:9) read from Resources/TMTLevels. The nodes ush in (USHER_INTRO to
+    /// sets (4:3 and 16:9) read from Resources/TMTLevels. The nodes come in (USHER_INTRO to
     /// USHER_DONE) and out (USHER_OUTRO).
     /// </summary>
     public static class TMT
