@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Tests.PlayerSession;
@@ -66,11 +65,10 @@ namespace Tests
                 using (var player = new PlayerSession("--variant", "partner", "--partner-url", server.Url.TrimEnd('/')))
                 {
                     PlaySession(player, 3);
-                    var screen = player.Ok("screen");
+                    var screen = WaitForLine(player, "text Canvas/InterGameScreen/SubmissionEnd \"Test completed!\\nThank you for participating.\"");
                     Assert.Contains("text Canvas/InterGameScreen/GameInfoPanel/Questionnaire/Result \"Completed\"", screen);
                     // The summary panel animates no test icon.
                     Assert.DoesNotContain(player.Output, l => l.Contains("tween dropped"));
-                    Assert.Contains("text Canvas/InterGameScreen/SubmissionEnd \"Test completed!\\nThank you for participating.\"", screen);
                     Assert.Contains("button Canvas/InterGameScreen/EndButton \"End Test\"", screen);
 
                     JObject[] records = File.ReadAllLines(Path.Combine(dir, "partner.jsonl")).Select(JObject.Parse).ToArray();
@@ -106,25 +104,20 @@ namespace Tests
                 {
                     // No server: all five fail and the panel offers Retry.
                     PlaySession(player);
-                    var screen = player.Ok("screen");
-                    Assert.Contains("text Canvas/InterGameScreen/SubmissionEnd \"Results submission failed.\\nPlease check your internet connection and retry.\"", screen);
+                    var screen = WaitForLine(player, "text Canvas/InterGameScreen/SubmissionEnd \"Results submission failed.\\nPlease check your internet connection and retry.\"");
                     Assert.Contains("button Canvas/InterGameScreen/EndButton \"Retry Submission\"", screen);
 
-                    // The retry sends the questionnaire, then the server stops: the CRT fails and
-                    // the retry waits until its 20 seconds are over.
+                    // The retry starts, then the server stops: a test fails and the retry waits until
+                    // its 20 seconds (real time) are over.
                     server.Start();
                     player.Ok("click EndButton");
                     Assert.Contains("text Canvas/InterGameScreen/ResendingIndicator \"Resending\"", player.Ok("screen"));
                     server.Stop();
-                    player.Ok("wait 1");
-                    Thread.Sleep(TimeSpan.FromSeconds(20));
-                    player.Ok("wait 0.1");
-                    Assert.Contains("button Canvas/InterGameScreen/EndButton \"Retry Submission\"", player.Ok("screen"));
+                    WaitForLine(player, "button Canvas/InterGameScreen/EndButton \"Retry Submission\"");
 
                     server.Start();
                     player.Ok("click EndButton");
-                    player.Ok("wait 1");
-                    Assert.Contains("button Canvas/InterGameScreen/EndButton \"End Test\"", player.Ok("screen"));
+                    WaitForLine(player, "button Canvas/InterGameScreen/EndButton \"End Test\"");
                     Assert.Equal(new[] { "pdq", "crt", "tbt", "dss", "tmt" }, Tests(dir));
 
                     player.Ok("click EndButton");

@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace Tests
@@ -51,7 +52,9 @@ namespace Tests
             foreach (string option in options)
                 args.Append(' ').Append(Quote(option));
 
-            var start = new ProcessStartInfo(xvfb ? "xvfb-run" : "mono", (xvfb ? "-a sh -c \"echo $DISPLAY $XAUTHORITY $$; exec mono \\\"$@\\\"\" sh " : "") + args)
+            // -noreset: the display stays up between X clients, as xdotool's come and go while the
+            // player opens its own.
+            var start = new ProcessStartInfo(xvfb ? "xvfb-run" : "mono", (xvfb ? "-a -s \"-screen 0 1280x1024x24 -noreset\" sh -c \"echo $DISPLAY $XAUTHORITY $$; exec mono \\\"$@\\\"\" sh " : "") + args)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -61,6 +64,9 @@ namespace Tests
                 StandardErrorEncoding = new UTF8Encoding(false),
                 WorkingDirectory = Path.GetDirectoryName(exe),
             };
+            // The save dialog keeps its settings and recent files in HOME: each player has its own.
+            if (xvfb)
+                start.EnvironmentVariables["HOME"] = DataPath;
             process = new Process { StartInfo = start };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
@@ -169,6 +175,23 @@ namespace Tests
             for (int i = 0; i < 300 && Scene(player) != "scene " + scene; i++)
                 player.Ok("wait 1");
             Xunit.Assert.Equal("scene " + scene, Scene(player));
+        }
+
+        /// <summary>
+        /// Polls the screen, a frame apart, until one of its lines starts with that text, and returns
+        /// the screen. A server's answer takes real time, not game time: the limit is Timeout of real time.
+        /// </summary>
+        public static List<string> WaitForLine(PlayerSession player, string start)
+        {
+            var clock = Stopwatch.StartNew();
+            List<string> screen;
+            while (!(screen = player.Ok("screen")).Any(l => l.StartsWith(start)) && clock.Elapsed < Timeout)
+            {
+                System.Threading.Thread.Sleep(10);
+                player.Ok("wait 0.0166");
+            }
+            Xunit.Assert.Contains(screen, l => l.StartsWith(start));
+            return screen;
         }
     }
 }

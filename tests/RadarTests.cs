@@ -36,11 +36,14 @@ namespace Tests
             player.Ok("click FirstLaunchTandCScreen/Button");
         }
 
-        static void Scan(PlayerSession player, string code)
+        const string BeginTestButton = "button MenuCanvas/RadarBeginTestScreen/BeginTestButton ";
+
+        /// <summary>Holds the code up to the camera, starts the scan and waits for the line the answer shows.</summary>
+        static List<string> Scan(PlayerSession player, string code, string shown)
         {
             player.Ok("scan " + code);
             player.Ok("click StartScanButton");
-            player.Ok("wait 0.5");
+            return WaitForLine(player, shown);
         }
 
         [Fact]
@@ -71,11 +74,9 @@ namespace Tests
                 Assert.Contains("button MenuCanvas/RadarTextLoginScreen/LoginButton \"" + S("RADARStartLogin") + "\"", player.Ok("screen"));
                 player.Ok("click BackButton");
 
-                Scan(player, "not-a-code");
-                Assert.Contains("text MenuCanvas/RadarQRLoginScreen/Status \"" + S("RADARInvalidQRCode") + "\"", player.Ok("screen"));
+                Scan(player, "not-a-code", "text MenuCanvas/RadarQRLoginScreen/Status \"" + S("RADARInvalidQRCode") + "\"");
 
-                Scan(player, server.MetaTokenUrl(subject[1]));
-                Assert.Contains("button MenuCanvas/RadarBeginTestScreen/BeginTestButton \"Begin\\nTest\"", player.Ok("screen"));
+                Assert.Contains(BeginTestButton + "\"Begin\\nTest\"", Scan(player, server.MetaTokenUrl(subject[1]), BeginTestButton));
                 JObject prefs = Prefs(player.DataPath);
                 Assert.Equal(1, (int)prefs["RadarLoggedIn"]);
                 Assert.Equal(subject[0], (string)prefs["RADAR:SubID"]);
@@ -99,13 +100,11 @@ namespace Tests
                 // No server there: the request is retried for 10 seconds, then the connection message.
                 player.Ok("type Server http://127.0.0.1:1/");
                 player.Ok("click LoginButton");
-                player.Ok("wait 11");
-                Assert.Contains("text MenuCanvas/RadarTextLoginScreen/Status \"" + S("RADARCheckConnection") + "\"", player.Ok("screen"));
+                WaitForLine(player, "text MenuCanvas/RadarTextLoginScreen/Status \"" + S("RADARCheckConnection") + "\"");
 
                 player.Ok("type Server " + server.Url);
                 player.Ok("click LoginButton");
-                player.Ok("wait 0.5");
-                Assert.Contains(player.Ok("screen"), l => l.StartsWith("button MenuCanvas/RadarBeginTestScreen/BeginTestButton "));
+                WaitForLine(player, BeginTestButton);
                 Assert.Equal(subject[0], (string)Prefs(player.DataPath)["RADAR:SubID"]);
             }
         }
@@ -117,20 +116,18 @@ namespace Tests
             using (var player = new PlayerSession("--variant", "research"))
             {
                 FirstStart(player);
-                Scan(player, server.MetaTokenUrl(server.Subject()[1]));
+                Scan(player, server.MetaTokenUrl(server.Subject()[1]), BeginTestButton);
                 string token = (string)Prefs(player.DataPath)["RADAR:RefreshToken"];
 
                 server.Stop();
                 player.Ok("click BeginTestButton");
-                player.Ok("wait 0.5");
-                Assert.Contains("text MenuCanvas/RadarBeginTestScreen/ErrorMessageBox/Message \"" + S("RADARCannotConnectToServer") + "\"", player.Ok("screen"));
+                WaitForLine(player, "text MenuCanvas/RadarBeginTestScreen/ErrorMessageBox/Message \"" + S("RADARCannotConnectToServer") + "\"");
                 player.Ok("click GenericErrorButton");
                 Assert.DoesNotContain(player.Ok("screen"), l => l.Contains("ErrorMessageBox"));
 
                 server.Start();
                 player.Ok("click BeginTestButton");
-                player.Ok("wait 0.5");
-                Assert.Equal("scene InterGameScene", Scene(player));
+                WaitForLine(player, "scene InterGameScene");
                 Assert.NotEqual(token, (string)Prefs(player.DataPath)["RADAR:RefreshToken"]);
             }
         }
@@ -143,14 +140,12 @@ namespace Tests
             {
                 string[] subject = server.Subject();
                 FirstStart(player);
-                Scan(player, server.MetaTokenUrl(subject[1]));
+                Scan(player, server.MetaTokenUrl(subject[1]), BeginTestButton);
                 PartnerTests.PlaySession(player);
                 player.Ok("click EndButton");
-                player.Ok("wait 1");
 
-                List<string> screen = player.Ok("screen");
+                List<string> screen = WaitForLine(player, "text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARDataSubmitted") + " ✔\"");
                 Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Questionnaire \"" + S("RADARCompleted") + "\"", screen);
-                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARDataSubmitted") + " ✔\"", screen);
                 Assert.True(File.Exists(Path.Combine(player.DataPath, "0", "Sessions", " 0.thinc")));
                 JObject prefs = Prefs(player.DataPath);
                 Assert.Equal(1, (int)prefs["RadarSentSessionsCount"]);
@@ -190,15 +185,15 @@ namespace Tests
                     using (var player = Research(first))
                     {
                         FirstStart(player);
-                        Scan(player, server.MetaTokenUrl(subject[1]));
+                        Scan(player, server.MetaTokenUrl(subject[1]), BeginTestButton);
                     }
                     JObject prefs = Prefs(first);
 
                     using (var player = Research(second))
                     {
                         FirstStart(player);
-                        Scan(player, "{\"refreshToken\":\"" + prefs["RADAR:RefreshToken"] + "\"}");
-                        Assert.Contains("text MenuCanvas/RadarBeginTestScreen/LastSubmission \"" + S("RADARReRegistered") + "\"", player.Ok("screen"));
+                        Scan(player, "{\"refreshToken\":\"" + prefs["RADAR:RefreshToken"] + "\"}",
+                            "text MenuCanvas/RadarBeginTestScreen/LastSubmission \"" + S("RADARReRegistered") + "\"");
                         Assert.Equal((string)prefs["RADAR:SourceID"], (string)Prefs(second)["RADAR:SourceID"]);
                         Assert.Equal("", (string)Prefs(second)["RADAR:BaseURL"]);
                     }
@@ -207,15 +202,12 @@ namespace Tests
                     {
                         player.Ok("click LanguageSelectScreen/English");
                         player.Ok("click BeginTestButton");
-                        player.Ok("wait 0.5");
-                        Assert.Contains("text MenuCanvas/RadarBeginTestScreen/ErrorMessageBox/Message \"" + S("RADARResultsNotSubmittedQR") + "\"", player.Ok("screen"));
+                        WaitForLine(player, "text MenuCanvas/RadarBeginTestScreen/ErrorMessageBox/Message \"" + S("RADARResultsNotSubmittedQR") + "\"");
                         player.Ok("click RefreshErrorButton");
-                        player.Ok("wait 0.5");
-                        Assert.Contains(player.Ok("screen"), l => l.StartsWith("button MenuCanvas/RadarQRLoginScreen/StartScanButton "));
+                        WaitForLine(player, "button MenuCanvas/RadarQRLoginScreen/StartScanButton ");
                         Assert.Equal(new[] { "SelectedUser" }, Prefs(first).Properties().Select(p => p.Name));
 
-                        Scan(player, server.MetaTokenUrl(subject[1]));
-                        Assert.Contains("text MenuCanvas/RadarQRLoginScreen/Status \"" + S("RADARCode410") + "\"", player.Ok("screen"));
+                        Scan(player, server.MetaTokenUrl(subject[1]), "text MenuCanvas/RadarQRLoginScreen/Status \"" + S("RADARCode410") + "\"");
                     }
                 }
                 finally
@@ -233,26 +225,30 @@ namespace Tests
             using (var player = new PlayerSession("--variant", "research"))
             {
                 FirstStart(player);
-                Scan(player, server.MetaTokenUrl(server.Subject()[1]));
+                Scan(player, server.MetaTokenUrl(server.Subject()[1]), BeginTestButton);
                 PartnerTests.PlaySession(player);
 
-                // One topic goes out a frame: the server stops once the questionnaire's is kept.
+                // The topics go out one after another: the server stops once it has kept at least one
+                // (those already on their way may be kept too).
                 player.Ok("click EndButton");
-                while (server.Records().Count == 0)
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (server.Records().Count == 0 && clock.Elapsed < PlayerSession.Timeout)
                     player.Ok("wait 0.0166");
                 server.Stop();
-                player.Ok("wait 1");
-                List<string> screen = player.Ok("screen");
-                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARResultsNotSubmittedConnection") + "\"", screen);
-                JObject prefs = Prefs(player.DataPath);
-                Assert.Equal(new[] { 1, 0, 0, 0, 0 }, new[] { "qOK", "dsstOK", "crtOK", "tmtOK", "nbackOK" }.Select(k => (int)prefs[k]));
+                WaitForLine(player, "text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARResultsNotSubmittedConnection") + "\"");
 
+                // The flags mark exactly the topics that the server holds, and some are not there.
                 server.Start();
+                string[] topics = { "thincit_pdq5", "thincit_code_breaker", "thincit_spotter", "thincit_trails", "thincit_symbol_check" };
+                string[] kept = server.Records().Select(r => (string)r["topic"]).ToArray();
+                Assert.InRange(kept.Length, 1, topics.Length - 1);
+                JObject prefs = Prefs(player.DataPath);
+                Assert.Equal(topics.Select(t => kept.Contains(t) ? 1 : 0), new[] { "qOK", "dsstOK", "crtOK", "tmtOK", "nbackOK" }.Select(k => (int)prefs[k]));
+
+                // Retry sends the others, each once.
                 player.Ok("click RetryButton");
-                player.Ok("wait 1");
-                Assert.Contains("text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARDataSubmitted") + " ✔\"", player.Ok("screen"));
-                Assert.Equal(new[] { "thincit_pdq5", "thincit_code_breaker", "thincit_spotter", "thincit_trails", "thincit_symbol_check" },
-                    server.Records().Select(r => (string)r["topic"]));
+                WaitForLine(player, "text MenuCanvas/RadarSubmitDataScreen/Status \"" + S("RADARDataSubmitted") + " ✔\"");
+                Assert.Equal(kept.Concat(topics.Except(kept)), server.Records().Select(r => (string)r["topic"]));
             }
         }
     }

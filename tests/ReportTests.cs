@@ -119,30 +119,36 @@ namespace Tests
         /// <summary>
         /// Runs the command, which opens the dialog of that title, types the path into the dialog
         /// and presses Return. The dialogs answered before are passed over: a closed dialog stays
-        /// mapped until the next one runs the message loop.
+        /// mapped until the next one runs the message loop. A failure tells the player's reply and
+        /// its stderr.
         /// </summary>
         static string SaveThroughDialog(PlayerSession player, HashSet<string> answered, string title, string command, string path)
         {
             Task<List<string>> reply = Task.Run(() => player.Send(command));
             string window = "";
-            for (int i = 0; i < 300 && window == ""; i++)
+            var clock = Stopwatch.StartNew();
+            // The command ends only once its dialog is answered: an end before shows there was none.
+            while (window == "" && !reply.IsCompleted && clock.Elapsed < PlayerSession.Timeout)
             {
                 window = XDo(player, "search --onlyvisible --name \"^" + title + "$\"").Split('\n').Select(w => w.Trim())
                     .FirstOrDefault(w => w != "" && !answered.Contains(w)) ?? "";
                 if (window == "")
-                    Thread.Sleep(200);
+                    Thread.Sleep(100);
             }
-            Assert.NotEqual("", window);
+            if (window == "")
+                throw new Exception("no dialog '" + title + "' after '" + command + "'" + Reply(player, reply));
             answered.Add(window);
-            Thread.Sleep(1000);    // the dialog fills in its default name once shown
             XDo(player, "windowfocus --sync " + window);
             XDo(player, "key ctrl+a");
             XDo(player, "type --delay 10 " + path);
             XDo(player, "key Return");
-            Assert.True(reply.Wait(PlayerSession.Timeout));
-            Assert.Equal("ok", reply.Result.Last());
+            if (!reply.Wait(PlayerSession.Timeout) || reply.Result.Last() != "ok" || !File.Exists(path))
+                throw new Exception("'" + command + "' did not save " + path + Reply(player, reply));
             return File.ReadAllText(path);
         }
+
+        static string Reply(PlayerSession player, Task<List<string>> reply) =>
+            "; the player's reply: " + (!reply.IsCompleted ? "none yet" : reply.IsFaulted ? reply.Exception.InnerException.Message : string.Join("\n", reply.Result)) + player.Errors();
 
         static string XDo(PlayerSession player, string arguments)
         {
