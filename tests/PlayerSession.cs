@@ -190,7 +190,8 @@ namespace Tests
                 System.Threading.Thread.Sleep(10);
                 player.Ok("wait 0.0166");
             }
-            Xunit.Assert.Contains(screen, l => l.StartsWith(start));
+            if (!screen.Any(l => l.StartsWith(start)))
+                throw new Exception("no line '" + start + "' in " + Timeout + "; the screen:\n" + string.Join("\n", screen) + player.Errors());
             return screen;
         }
     }

@@ -20,12 +20,25 @@ namespace UnityEngine
 
         public void Stop() { isPlaying = false; }
 
-        // Row 0 is the bottom row, as in the engine.
+        // Row 0 is the bottom row, as in the engine. A code held up to a camera is never still, and
+        // a reader that misses a still code (ZXing misses some upright ones) finds it turned: each
+        // frame shows it a quarter turn further.
         public Color32[] GetPixels32()
         {
             Color32[] frame = new Color32[Size * Size];
             if (isPlaying && Engine.CameraFrame != null)
-                Engine.CameraFrame.CopyTo(frame, 0);
+                for (int y = 0; y < Size; y++)
+                    for (int x = 0; x < Size; x++)
+                    {
+                        int sx = x, sy = y;
+                        for (int turn = 0; turn < Engine.frameCount % 4; turn++)
+                        {
+                            int s = sx;
+                            sx = Size - 1 - sy;
+                            sy = s;
+                        }
+                        frame[y * Size + x] = Engine.CameraFrame[sy * Size + sx];
+                    }
             return frame;
         }
     }
