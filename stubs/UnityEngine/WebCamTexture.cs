@@ -26,12 +26,13 @@ namespace UnityEngine
         public Color32[] GetPixels32()
         {
             Color32[] frame = new Color32[Size * Size];
+            int turns = Engine.frameCount % 4;
             if (isPlaying && Engine.CameraFrame != null)
                 for (int y = 0; y < Size; y++)
                     for (int x = 0; x < Size; x++)
                     {
                         int sx = x, sy = y;
-                        for (int turn = 0; turn < Engine.frameCount % 4; turn++)
+                        for (int turn = 0; turn < turns; turn++)
                         {
                             int s = sx;
                             sx = Size - 1 - sy;
